@@ -9,7 +9,6 @@ using TELTATRO.CatapultMdiEditorApi;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CommonInterfacesKit;
 using TELTATRO.CoreKit;
-using TELTATRO.XmlConditionsUserInterfaceKit;
 using Path = System.IO.Path;
 using Application = TELTATRO.AppKit.Application;
 
@@ -303,6 +302,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 			}
 
 			SelectPrimary();
+			(PropertiesDialog.GetPage("GeneratedFiles") as GeneratedFilesDialogPage)?.LoadGeneratedFiles();
 		}
 
 		protected virtual int GetImportFileCount()

@@ -8,7 +8,6 @@ using TELTATRO.CatapultImportUserInterfaceKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CommonInterfacesKit;
 using TELTATRO.CoreKit;
-using TELTATRO.XmlConditionsUserInterfaceKit;
 using TELTATRO.CatapultHtmlImportUserInterfaceKit;
 using Path = System.IO.Path;
 
