@@ -20,6 +20,7 @@ namespace TELTATRO.AppKit
 	public partial class Dialog : Form
 	{
 		private Control mCaller;
+		private ItemCheckEventArgs mPendingCheck;
 		private readonly Dictionary<Control, Dictionary<string, object>> mControlProperties = new Dictionary<Control, Dictionary<string, object>>();
 
 		public Dialog()
@@ -87,6 +88,8 @@ namespace TELTATRO.AppKit
 					continue;
 				if (control is CheckBox)
 					((CheckBox)control).CheckedChanged += (s, e) => OnSyncControlChanged(control);
+				else if (control is CheckedListBox)
+					((CheckedListBox)control).ItemCheck += (s, e) => { mPendingCheck = e; OnSyncControlChanged(control); mPendingCheck = null; };
 				else if (control is TextBoxBase || control is ComboBox)
 					control.TextChanged += (s, e) => OnSyncControlChanged(control);
 			}
@@ -164,6 +167,10 @@ namespace TELTATRO.AppKit
 		{
 			if (c is CheckBox)
 				return ((CheckBox)c).Checked;
+			CheckedListBox checks = c as CheckedListBox;
+			if (checks != null)
+				return string.Join("|", Enumerable.Range(0, checks.Items.Count).Where(i => mPendingCheck != null && mPendingCheck.Index == i
+					? mPendingCheck.NewValue == CheckState.Checked : checks.GetItemChecked(i)).Select(i => checks.Items[i]));
 			if (c is ListBox)
 				return string.Join("|", ((ListBox)c).Items.Cast<object>());
 			return c.Text;
@@ -173,6 +180,15 @@ namespace TELTATRO.AppKit
 		{
 			if (c is CheckBox)
 				((CheckBox)c).Checked = Value.GetBoolValue(val, false);
+			else if (c is CheckedListBox)
+			{
+				CheckedListBox checks = (CheckedListBox)c;
+				StringList values = new StringList(Value.GetStringValue(val, ""), '|');
+				foreach (string item in values.Where(v => !checks.Items.Contains(v)))
+					checks.Items.Add(item);
+				for (int i = 0; i < checks.Items.Count; i++)
+					checks.SetItemChecked(i, values.Contains(checks.Items[i]));
+			}
 			else if (c is ListBox)
 			{
 				ListBox list = (ListBox)c;
@@ -250,7 +266,7 @@ namespace TELTATRO.AppKit
 			{
 				page.InitDialog();
 				TabPage tab = (TabPage)page.Parent;
-				tab.Text = (string)tab.Tag ?? page.Text;
+				tab.Text = (string)tab.Tag ?? (page.Text.Length > 0 ? page.Text : page.Name);
 			}
 		}
 

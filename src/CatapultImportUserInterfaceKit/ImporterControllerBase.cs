@@ -70,6 +70,23 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 			return url.ToFileSystemPath();
 		}
 
+		/// <summary>Adds to PrimaryCss a rule for each style class that it does not have yet.</summary>
+		protected void AddStylesToStylesheet(StringList names)
+		{
+			if (PrimaryCss == null || !PrimaryCss.DoesFileExist())
+				return;
+			string css = File.ReadAllText(PrimaryCss.ToFileSystemPath());
+			foreach (string name in names.Select(n => "." + StyleClass(n)).Where(n => !css.Contains(n + " ")))
+				css += "\n" + name + " { }";
+			File.WriteAllText(PrimaryCss.ToFileSystemPath(), css);
+		}
+
+		/// <summary>The class name under which a source style is kept in a topic.</summary>
+		public static string StyleClass(string style)
+		{
+			return string.Concat(style.Select(c => char.IsLetterOrDigit(c) || c == '-' ? c : '_'));
+		}
+
 		/// <summary>Writes an XHTML topic, bound for a place in the project, that links PrimaryCss.</summary>
 		protected void WriteTopic(Url target, string title, XElement body)
 		{
