@@ -163,6 +163,7 @@ namespace TELTATRO.AppKit
 		{
 			if (!(cc.Command is FileSaveCommand))
 				return false;
+			cc.Caption = cc.ToolTipText = "Save";
 			cc.Enabled = HasChangesToSave();
 			return true;
 		}
