@@ -3,7 +3,6 @@ using TELTATRO.AppKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CatapultProjectImportUserInterfaceKit;
 using TELTATRO.CatapultImportUserInterfaceKit;
-using TELTATRO.CloudApiKit.Interfaces;
 
 namespace TELTATRO.CatapultImportFileEditorKit
 {
