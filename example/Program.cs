@@ -34,6 +34,7 @@ namespace TELTATRO.CatapultImportEditorExample
 			switch (url.GetExtension())
 			{
 				case CatapultImportHtmlFile.Extension: return new CatapultImportHtmlFileEditor(FindProject(url));
+				case CatapultImportDitaFile.Extension: return new CatapultImportDitaFileEditor(FindProject(url));
 				default: return null;
 			}
 		}

@@ -7,8 +7,6 @@ using TELTATRO.CatapultProjectKit;
 using TELTATRO.CatapultImportUserInterfaceKit;
 using TELTATRO.CatapultDitaImportKit;
 using TELTATRO.CatapultDitaImportUserInterfaceKit;
-using TELTATRO.CatapultMsWordImportKit;
-using TELTATRO.CatapultFrameImportKit;
 
 namespace TELTATRO.CatapultImportFileEditorKit
 {
@@ -99,6 +97,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 				mImporter = new DitaImporter();
 
 			UrlList sources = new UrlList(RootDialog.PropertyBag.GetString("attribute_SourceFiles"), '|');
+			mImporter.SourceUrls = sources;
 
 			ImporterController ic = new ImporterController(this);
 			ic.ImportDocument = mImportDocument;

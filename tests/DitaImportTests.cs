@@ -1,0 +1,87 @@
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using TELTATRO.AppKit;
+using TELTATRO.CatapultDitaImportKit;
+using TELTATRO.CatapultImportUserInterfaceKit;
+using TELTATRO.CatapultMdiEditorApi;
+using TELTATRO.CoreKit;
+using Xunit;
+
+namespace TELTATRO.CatapultImportFileEditorKit.Tests
+{
+	public class DitaImportTests : System.IDisposable
+	{
+		private const string ImportFile = "Project/Project/Imports/D.flimpdita";
+		private readonly Fixture f = new Fixture();
+		private readonly string a, map, css;
+
+		public DitaImportTests()
+		{
+			a = f.Write("S/a.dita", "<concept><title>A</title><conbody><p>x</p><note>n</note></conbody></concept>");
+			f.Write("S/t/b.dita", "<task><title>B</title><taskbody><steps><step><cmd>Do</cmd></step></steps></taskbody></task>");
+			map = f.Write("S/m.ditamap", "<map><topicref href='t/b.dita'/></map>");
+			css = f.ProjectFolder + "Content/Resources/Stylesheets/Styles.css";
+			f.Write(ImportFile, "<CatapultImport />");
+		}
+
+		public void Dispose() { f.Dispose(); }
+
+		private string Html(string path) { return XElement.Parse(f.Read("Project/Content/" + path)).ToString(SaveOptions.DisableFormatting); }
+
+		[Fact]
+		public void SettingsGoThroughThePagesIntoTheSavedFile()
+		{
+			var editor = f.Open<CatapultImportDitaFileEditor>(ImportFile);
+			Assert.Equal(new[] { "Source Files (DITA)", "Options", "Stylesheet", "Imported Files" },
+				Fixture.Find<TabControl>(editor, "mTabs").TabPages.Cast<TabPage>().Select(t => t.Text));
+			((ImportSelectSourceFilesDialogPage)editor.PropertiesDialog.GetPage("SourceFiles")).AddSources(new[] { a });
+			Fixture.Find<CheckBox>(editor, "sync_attribute_PreserveSourceStyles").Checked = true;
+			Fixture.Find<ComboBox>(editor, "sync_attribute_Stylesheet").SelectedItem = css;
+			editor.PropertiesDialog.SelectPage("Stylesheet");
+			var styles = Fixture.Find<CheckedListBox>(editor, "sync_import-styles");
+			Assert.Equal(new object[] { "title", "p", "note" }, styles.Items.Cast<object>());
+			styles.SetItemChecked(2, true);
+			editor.Save();
+
+			var again = f.Open<CatapultImportDitaFileEditor>(ImportFile);
+			Assert.True(Fixture.Find<CheckBox>(again, "sync_attribute_PreserveSourceStyles").Checked);
+			Assert.Equal(css, Fixture.Find<ComboBox>(again, "sync_attribute_Stylesheet").Text);
+			Assert.Equal(new object[] { "note" }, Fixture.Find<CheckedListBox>(again, "sync_import-styles").CheckedItems.Cast<object>());
+		}
+
+		[Fact]
+		public async Task ImportMakesTopicsOfTopicsAndMappedTopics()
+		{
+			var editor = f.Open<CatapultImportDitaFileEditor>(ImportFile);
+			var bag = editor.PropertiesDialog.PropertyBag;
+			bag["attribute_SourceFiles"] = a + "|" + map;
+			bag["attribute_Stylesheet"] = css;
+			bag["attribute_PreserveSourceStyles"] = true;
+			bag["import-styles"] = "<ImportStyles><Style Name='note'/></ImportStyles>";
+			editor.Save();
+			await CommandRouter.TryInvoke(editor, editor, new ProjectReimportThisFileCommand(), null);
+
+			Assert.Contains("<title>A</title><link href=\"Resources/Stylesheets/Styles.css\"", Html("a.htm"));
+			Assert.EndsWith("<body><h1 class=\"title\">A</h1><p class=\"p\">x</p><div class=\"note\">n</div></body></html>", Html("a.htm"));
+			Assert.EndsWith("<body><h1 class=\"title\">B</h1><ol class=\"steps\"><li class=\"step\">Do</li></ol></body></html>", Html("t/b.htm"));
+			Assert.EndsWith("\n.note { }", System.IO.File.ReadAllText(css));
+			Assert.Equal(2, Fixture.Find<CustomDataGridView>(editor, "mTable").Rows.Count);
+		}
+
+		[Fact]
+		public async Task ElementsMapToXhtmlAndAMapReadsEachTopicOnce()
+		{
+			f.Write("S/c.dita", "<!DOCTYPE reference SYSTEM \"r.dtd\"><reference><title>C</title><prolog>p</prolog>"
+				+ "<refbody><section><title>S</title><ul><li><b>x</b> y</li></ul></section><note><p>n</p></note><codeblock>a\n  b</codeblock></refbody></reference>");
+			string m = f.Write("S/n.ditamap", "<map><topicref href='c.dita#c'><topicref href='none.dita'/><topicref href='c.dita'/></topicref></map>");
+			var importer = new DitaImporter { SourceUrls = new UrlList { new Url(m) } };
+			await importer.ImportAsync();
+			Assert.Equal("c.htm", importer.Topics.Single().Path);
+			Assert.Equal("<body><h1>C</h1><div><h2>S</h2><ul><li><b>x</b> y</li></ul></div><div class=\"note\"><p>n</p></div><pre>a\n  b</pre></body>",
+				importer.Topics.Single().Body.ToString(SaveOptions.DisableFormatting));
+			Assert.Equal(new[] { "title", "section", "ul", "li", "b", "note", "p", "codeblock" }, importer.GetStyles("paragraph"));
+		}
+	}
+}
