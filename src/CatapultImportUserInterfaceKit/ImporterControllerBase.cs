@@ -36,7 +36,7 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 		/// <summary>Writes the topics and other files of the import under TempTargetFolder.</summary>
 		protected abstract void Convert();
 
-		public async Task ImportAsync()
+		public virtual async Task ImportAsync()
 		{
 			OutputFiles = OutputFiles ?? ImportDocument.GeneratedFiles;
 			RealTargetFolder = RealTargetFolder ?? Project.BaseUrl;

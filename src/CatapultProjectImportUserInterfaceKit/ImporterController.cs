@@ -6,10 +6,8 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
-using TELTATRO.AppKit;
 using TELTATRO.CatapultImportUserInterfaceKit;
 using TELTATRO.CatapultProjectKit;
-using TELTATRO.CommonInterfacesKit;
 using TELTATRO.CoreKit;
 
 namespace TELTATRO.CatapultProjectImportUserInterfaceKit
@@ -18,7 +16,7 @@ namespace TELTATRO.CatapultProjectImportUserInterfaceKit
 	/// Imports the Content/ files of another project (the import file's .flprj) into the same folders of this one,
 	/// but for the topics that the condition tag expression excludes and the files in ExcludedFiles.
 	/// </summary>
-	public class ImporterController : ImporterControllerBase, IImporter
+	public class ImporterController : ImporterControllerBase
 	{
 		public ImporterController(IWin32Window owner, CatapultImportFile importDocument, CatapultProject project, UrlList sourceFiles,
 			List<UrlTimeStamp> outputFiles, Url realTargetFolder, IUrl tempFolder, Url tempTargetFolder) : base(owner)
@@ -34,17 +32,14 @@ namespace TELTATRO.CatapultProjectImportUserInterfaceKit
 
 		private CatapultImportCatapultProjectFile ImportFile { get { return (CatapultImportCatapultProjectFile)ImportDocument; } }
 
-		/// <summary>Adds the files of the last import that are gone from this project to ExcludedFiles, imports, and shows the pages again
-		/// (IImporter is listed again above so that the editor's call comes here).</summary>
-		public new async Task ImportAsync()
+		/// <summary>Adds the files of the last import that are gone from this project to ExcludedFiles, then imports.</summary>
+		public override async Task ImportAsync()
 		{
 			UrlList excluded = ImportFile.ExcludedFiles;
 			foreach (UrlTimeStamp made in ImportFile.GeneratedFiles.Where(g => !g.Url.DoesFileExist()))
 				excluded.AddUnique(made.Url);
 			ImportFile.ExcludedFiles = excluded;
 			await base.ImportAsync();
-			PropertiesDialog dialog = (Owner as PropertiesEditor)?.PropertiesDialog;
-			dialog?.ReloadFromPropertyBag(dialog.PropertyBag);
 		}
 
 		protected override void Convert()

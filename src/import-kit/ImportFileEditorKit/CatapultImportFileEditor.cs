@@ -302,6 +302,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 			}
 
 			SelectPrimary();
+			PropertiesDialog.ReloadFromPropertyBag(PropertiesDialog.PropertyBag);
 			(PropertiesDialog.GetPage("GeneratedFiles") as GeneratedFilesDialogPage)?.LoadGeneratedFiles();
 		}
 
