@@ -36,6 +36,7 @@ namespace TELTATRO.CatapultImportEditorExample
 				case CatapultImportHtmlFile.Extension: return new CatapultImportHtmlFileEditor(FindProject(url));
 				case CatapultImportCatapultProjectFile.Extension: return new CatapultImportCatapultProjectFileEditor(FindProject(url));
 				case CatapultImportDitaFile.Extension: return new CatapultImportDitaFileEditor(FindProject(url));
+				case CatapultImportExcelFile.Extension: return new CatapultImportExcelFileEditor(FindProject(url));
 				default: return null;
 			}
 		}
