@@ -34,6 +34,7 @@ namespace TELTATRO.CatapultImportEditorExample
 			switch (url.GetExtension())
 			{
 				case CatapultImportHtmlFile.Extension: return new CatapultImportHtmlFileEditor(FindProject(url));
+				case CatapultImportFrameFile.Extension: return new CatapultImportFrameFileEditor(FindProject(url));
 				default: return null;
 			}
 		}
