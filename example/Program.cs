@@ -37,6 +37,7 @@ namespace TELTATRO.CatapultImportEditorExample
 				case CatapultImportCatapultProjectFile.Extension: return new CatapultImportCatapultProjectFileEditor(FindProject(url));
 				case CatapultImportDitaFile.Extension: return new CatapultImportDitaFileEditor(FindProject(url));
 				case CatapultImportExcelFile.Extension: return new CatapultImportExcelFileEditor(FindProject(url));
+				case CatapultImportFrameFile.Extension: return new CatapultImportFrameFileEditor(FindProject(url));
 				default: return null;
 			}
 		}
