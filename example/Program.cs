@@ -38,6 +38,7 @@ namespace TELTATRO.CatapultImportEditorExample
 				case CatapultImportDitaFile.Extension: return new CatapultImportDitaFileEditor(FindProject(url));
 				case CatapultImportExcelFile.Extension: return new CatapultImportExcelFileEditor(FindProject(url));
 				case CatapultImportFrameFile.Extension: return new CatapultImportFrameFileEditor(FindProject(url));
+				case CatapultImportMarkdownFile.Extension: return new CatapultImportMarkdownFileEditor(FindProject(url));
 				default: return null;
 			}
 		}
@@ -69,6 +70,7 @@ namespace TELTATRO.CatapultImportEditorExample
 			form.Controls.Add(editor);
 			editor.Init();
 			editor.Open(url);
+			editor.OnOpenedAsync();
 			form.Text = editor.TypeLabel + " - " + form.Text;
 			form.FormClosed += (s, e) => editor.Close();
 			return form;

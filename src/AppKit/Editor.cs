@@ -204,8 +204,8 @@ namespace TELTATRO.AppKit
 			PropertiesDialog.Dock = DockStyle.Fill;
 			Controls.Add(PropertiesDialog);
 			PropertiesDialog.BringToFront();
-			LoadPropertyPages();
 			PropertiesDialog.PropertyBag = new LazyPropertyBag(this, DialogPropertyPath.Delimiter);
+			LoadPropertyPages();
 			PropertiesDialog.InitDialog();
 			PropertiesDialog.ReloadFromPropertyBag(PropertiesDialog.PropertyBag);
 			PropertiesDialog.Visible = true;

@@ -130,7 +130,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 		/// </summary>
 		/// <param name="url">url to re-open</param>
 		/// <returns>bool</returns>
-		public override bool Reopen(Url url)
+		public override bool Reopen(IUrl url)
 		{
 			this.Open(url);
 			this._importFile.Update(this.Document);
@@ -208,7 +208,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 		/// </summary>
 		/// <param name="url">Url to view the file from</param>
 		/// <returns>stream with loaded file</returns>
-		public override System.IO.MemoryStream SaveToMemory(Url url)
+		public override System.IO.MemoryStream SaveToMemory(IUrl url)
 		{
 			//update before saving as it may be used for import on open
 			this.UpdateImportDocument();

@@ -1,0 +1,91 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Microsoft.Win32;
+using TELTATRO.CoreKit;
+
+namespace TELTATRO.CatapultImportUserInterfaceKit
+{
+	/// <summary>WPF: the source files.</summary>
+	public class GeneralImportSettingsPage : DockPanel
+	{
+		public GeneralImportSettingsPage()
+		{
+			ListBox list = new ListBox();
+			list.SetBinding(ItemsControl.ItemsSourceProperty, "SourceFiles");
+			Button add = new Button { Content = "Add Files..." }, remove = new Button { Content = "Remove" };
+			add.Click += (s, e) =>
+			{
+				var d = new OpenFileDialog { Multiselect = true, Filter = Model.FileFilter };
+				if (d.ShowDialog() == true)
+					Model.AddSources(d.FileNames);
+			};
+			remove.Click += (s, e) => Model.RemoveSource(list.SelectedItem as Url);
+			StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, Children = { add, remove } };
+			SetDock(buttons, Dock.Bottom);
+			Children.Add(buttons);
+			Children.Add(list);
+		}
+
+		private GeneralImportSettingsPageViewModel Model => (GeneralImportSettingsPageViewModel)DataContext;
+	}
+
+	/// <summary>WPF: the stylesheet.</summary>
+	public class StylesImportSettingsPage : StackPanel
+	{
+		public StylesImportSettingsPage()
+		{
+			ComboBox box = new ComboBox { IsEditable = true };
+			box.SetBinding(ItemsControl.ItemsSourceProperty, "Stylesheets");
+			box.SetBinding(ComboBox.TextProperty, "Stylesheet");
+			Children.Add(new Label { Content = "Stylesheet" });
+			Children.Add(box);
+		}
+	}
+
+	/// <summary>WPF: a check box per option.</summary>
+	public class AdvancedImportSettingsPage : StackPanel
+	{
+		public AdvancedImportSettingsPage()
+		{
+			DataContextChanged += (s, e) =>
+			{
+				Children.Clear();
+				foreach (var option in ((AdvancedImportSettingsPageViewModel)DataContext).Options)
+				{
+					CheckBox box = new CheckBox { Content = option.Value };
+					box.SetBinding(CheckBox.IsCheckedProperty, "[" + option.Key + "]");
+					Children.Add(box);
+				}
+			};
+		}
+	}
+
+	/// <summary>A WPF view of an object given to it.</summary>
+	public interface IDataContextProvider
+	{
+		object DataContext { get; set; }
+	}
+
+	/// <summary>WPF: the import editors' bars.</summary>
+	public static class ComponentLoader
+	{
+		private class EditorToolBar : ToolBar, IDataContextProvider { }
+
+		/// <summary>Shows the type of the editor (DataContext), whose commands are on its tool strip.</summary>
+		public static IDataContextProvider TryLoadImportFileEditorToolBar()
+		{
+			TextBlock label = new TextBlock();
+			label.SetBinding(TextBlock.TextProperty, "TypeLabel");
+			return new EditorToolBar { Items = { label } };
+		}
+
+		/// <summary>Shows while the wizard's (DataContext) importer scans.</summary>
+		public static FrameworkElement TryLoadImportFileEditorStatusBar()
+		{
+			ProgressBar progress = new ProgressBar { IsIndeterminate = true, Height = 8 };
+			progress.SetBinding(UIElement.VisibilityProperty, new Binding("Importer.IsScanning") { Converter = new BooleanToVisibilityConverter() });
+			return progress;
+		}
+	}
+}

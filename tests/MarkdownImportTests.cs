@@ -1,0 +1,117 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Xml;
+using System.Xml.Linq;
+using TELTATRO.AppKit;
+using TELTATRO.CatapultImportUserInterfaceKit;
+using TELTATRO.CatapultMarkdownImportUserInterfaceKit;
+using TELTATRO.CatapultProjectKit;
+using TELTATRO.CoreKit;
+using Xunit;
+
+namespace TELTATRO.CatapultImportFileEditorKit.Tests
+{
+	public class MarkdownImportTests : System.IDisposable
+	{
+		private const string Md = "Project/Project/Imports/Md.flimpmd";
+		private readonly Fixture f = new Fixture();
+		private readonly Host host = new Host();
+		private readonly CatapultImportMarkdownFile file;
+		private readonly MarkdownImportWizardViewModel vm;
+		private readonly string a, c, css;
+
+		private class Host : PropertiesEditor
+		{
+			public override string RegistryRoot { get { return ""; } }
+			protected override void LoadPropertyPages() { }
+		}
+
+		public MarkdownImportTests()
+		{
+			a = f.Write("Sources/a.md", "# A & B\n\n| h |\n|---|\n| 1 |\n");
+			c = f.Write("Sources/F/c.md", "c <br>");
+			css = f.ProjectFolder + "Content/Resources/Stylesheets/Styles.css";
+			f.Write(Md, "<CatapultImport SourceFiles='../../../Sources/a.md' Stylesheet='../../Content/Resources/Stylesheets/Styles.css' />");
+			host.Open(new Url(Path.Combine(f.Root, Md)));
+			file = new CatapultImportMarkdownFile(new CatapultProject(new Url(f.ProjectFolder + "P.flprj"))) { Document = host.Document, SourceUrl = host.CurrentUrl };
+			vm = new MarkdownImportWizardViewModel(file, host.PropertiesDialog.PropertyBag, true, false, false);
+		}
+
+		public void Dispose() { host.Dispose(); f.Dispose(); }
+
+		private T Page<T>() { return vm.Pages.OfType<T>().Single(); }
+
+		private async Task<XmlDocument> Import()
+		{
+			await vm.Importer.ScanSourceFilesAsync();
+			vm.Importer.UpdateImportDocument();
+			await new MarkdownImporterController { DeleteOld = true, OutputFiles = file.GeneratedFiles, ImportDocument = file, SourceFiles = file.Files, Project = file.Project, PrimaryCss = file.Stylesheet }.ImportAsync();
+			var html = new XmlDocument();
+			html.Load(f.ProjectFolder + "Content/a.htm");
+			return html;
+		}
+
+		[Fact]
+		public async Task SettingsGoThroughTheBagIntoTheSavedFile()
+		{
+			var general = Page<GeneralImportSettingsPageViewModel>();
+			var styles = Page<StylesImportSettingsPageViewModel>();
+			Assert.Equal(new[] { new Url(a) }, general.SourceFiles);
+			Assert.Equal(css, styles.Stylesheet);
+			Assert.Contains(new Url(css), styles.Stylesheets);
+			await vm.Importer.InitAsync();
+			Assert.True(vm.CanFinish);
+
+			general.AddSources(new[] { c });
+			general.RemoveSource(new Url(a));
+			styles.Stylesheet = null;
+			Page<AdvancedImportSettingsPageViewModel>()["UseAdvancedExtensions"] = true;
+			Assert.True(host.HasChangesToSave());
+			await vm.Importer.ScanSourceFilesAsync();
+			vm.Importer.UpdateImportDocument();
+			file.Save();
+			Assert.Equal("<CatapultImport SourceFiles=\"../../../Sources/F/c.md\" UseAdvancedExtensions=\"True\">" +
+				"<Files><Url>../../../Sources/F/c.md</Url></Files><GeneratedFiles /></CatapultImport>", XElement.Load(Path.Combine(f.Root, Md)).ToString(SaveOptions.DisableFormatting));
+
+			general.RemoveSource(new Url(c));
+			await vm.Importer.ScanSourceFilesAsync();
+			Assert.False(vm.CanFinish);
+		}
+
+		[Fact]
+		public async Task ReimportScansThenMakesATopicOfEachFileLinkingTheStylesheet()
+		{
+			var scanning = new List<bool>();
+			vm.Importer.PropertyChanged += (s, e) => scanning.Add(vm.Importer.IsScanning);
+			Page<GeneralImportSettingsPageViewModel>().AddSources(new[] { c, a + "x" });
+			Page<AdvancedImportSettingsPageViewModel>()["UseAdvancedExtensions"] = true;
+			XmlDocument html = await Import();
+
+			Assert.Equal(new[] { true, false }, scanning.Distinct());
+			Assert.Equal(new[] { "a.md", "c.md" }, file.Files.Select(u => u.GetFileNameAndExtension()));
+			Assert.Equal("A & B", html.SelectSingleNode("/html/head/title").InnerText);
+			Assert.Equal("Resources/Stylesheets/Styles.css", html.SelectSingleNode("//link/@href").Value);
+			Assert.NotNull(html.SelectSingleNode("//table"));
+			Assert.Equal(new[] { "a.htm", "c.htm" }, file.GeneratedFiles.Select(g => g.Url.GetFileNameAndExtension()));
+		}
+
+		[Fact]
+		public async Task WithoutExtensionsATableStaysText()
+		{
+			Assert.Null((await Import()).SelectSingleNode("//table"));
+		}
+
+		[Fact]
+		public void ClosingCleansTheViewModelsUp()
+		{
+			int told = 0;
+			Page<GeneralImportSettingsPageViewModel>().PropertyChanged += (s, e) => told++;
+			vm.Importer.PropertyChanged += (s, e) => told++;
+			vm.CleanUp();
+			Page<GeneralImportSettingsPageViewModel>().AddSources(new[] { c });
+			Assert.Equal(0, told);
+		}
+	}
+}
