@@ -1,7 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Microsoft.Win32;
+using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 
 namespace TELTATRO.CatapultImportUserInterfaceKit
@@ -27,7 +30,31 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 			Children.Add(list);
 		}
 
+		/// <summary>A text box for each of the model's Fields, which takes the text when it loses focus.</summary>
+		public GeneralImportSettingsPage(GeneralImportSettingsPageViewModel model, PropertiesDialog dialog)
+		{
+			DataContext = model;
+			StackPanel fields = new StackPanel();
+			foreach (var field in model.Fields)
+			{
+				TextBox box = new TextBox();
+				box.SetBinding(TextBox.TextProperty, "[" + field.Key + "]");
+				fields.Children.Add(new Label { Content = field.Value });
+				fields.Children.Add(box);
+				mBoxes.Add(box);
+			}
+			Children.Add(fields);
+		}
+
+		private readonly List<TextBox> mBoxes = new List<TextBox>();
 		private GeneralImportSettingsPageViewModel Model => (GeneralImportSettingsPageViewModel)DataContext;
+
+		/// <summary>Hands the text being typed in a box to the model.</summary>
+		public void ProcessChanges()
+		{
+			foreach (TextBox box in mBoxes.Where(b => b.GetBindingExpression(TextBox.TextProperty).IsDirty))
+				box.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+		}
 	}
 
 	/// <summary>WPF: the stylesheet.</summary>
@@ -46,6 +73,11 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 	/// <summary>WPF: a check box per option.</summary>
 	public class AdvancedImportSettingsPage : StackPanel
 	{
+		public AdvancedImportSettingsPage(AdvancedImportSettingsPageViewModel model) : this()
+		{
+			DataContext = model;
+		}
+
 		public AdvancedImportSettingsPage()
 		{
 			DataContextChanged += (s, e) =>

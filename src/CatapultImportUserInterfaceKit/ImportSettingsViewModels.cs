@@ -43,6 +43,15 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 		public string FileFilter { get; }
 		public UrlList SourceFiles => GetUrls("attribute_SourceFiles");
 
+		/// <summary>Text settings (attribute_&lt;key&gt;) that the page shows, labels by key; none unless added.</summary>
+		public IDictionary<string, string> Fields { get; } = new Dictionary<string, string>();
+
+		public string this[string key]
+		{
+			get => Bag.GetString("attribute_" + key, "");
+			set { Bag["attribute_" + key] = value; OnPropertyChanged("Item[]"); }
+		}
+
 		public void AddSources(IEnumerable<string> paths) => SetSources(SourceFiles.Concat(paths.Select(p => new Url(p))).Distinct());
 		public void RemoveSource(Url url) => SetSources(SourceFiles.Where(u => !u.Equals(url)));
 

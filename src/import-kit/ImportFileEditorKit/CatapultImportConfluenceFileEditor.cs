@@ -188,7 +188,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 
 		public override bool Reopen(IUrl url)
 		{
-			Open1(url);
+			Open(url);
             ImportFile.Update(Document);
             return true;
 		}

@@ -1,0 +1,33 @@
+namespace TELTATRO.CatapultProjectKit
+{
+	/// <summary>
+	/// A Confluence import file (.flimpconf): the server (attribute ServerAddress), the user, and the pages to
+	/// import as Files, each named by its page id.
+	/// </summary>
+	public class CatapultImportConfluenceFile : CatapultImportHtmlFile
+	{
+		public new const string Extension = "flimpconf";
+
+		public CatapultImportConfluenceFile(CatapultProject project) : base(project) { }
+
+		/// <summary>Such as http://wiki.example.com/, under which rest/api/ lies.</summary>
+		public string ServerAddress { get { return LookupAttributeString("ServerAddress", ""); } }
+
+		public string Username
+		{
+			get { return LookupAttributeString("Username", ""); }
+			set { SetAttributeString("Username", string.IsNullOrEmpty(value) ? null : value); }
+		}
+
+		public string Password
+		{
+			get { return LookupAttributeString("Password", ""); }
+			set { SetAttributeString("Password", string.IsNullOrEmpty(value) ? null : value); }
+		}
+
+		public bool HasCredential { get { return Username.Length > 0 && Password.Length > 0; } }
+
+		/// <summary>Import also the pages that the imported pages link to.</summary>
+		public bool ImportLinkedHtmlFiles { get { return LookupAttributeBool("ImportLinkedHtmlFiles", false); } }
+	}
+}
