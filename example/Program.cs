@@ -39,7 +39,7 @@ namespace TELTATRO.CatapultImportEditorExample
 				case CatapultImportExcelFile.Extension: return new CatapultImportExcelFileEditor(FindProject(url));
 				case CatapultImportFrameFile.Extension: return new CatapultImportFrameFileEditor(FindProject(url));
 				case CatapultImportMarkdownFile.Extension: return new CatapultImportMarkdownFileEditor(FindProject(url));
-				case CatapultImportConfluenceFile.Extension: return new Func<CatapultImportFileEditor>(() => new CatapultImportConfluenceFileEditor(FindProject(url)))(); // apart: Mono can't load its type
+				case CatapultImportConfluenceFile.Extension: return new Func<CatapultImportFileEditor>(() => new CatapultImportConfluenceFileEditor(FindProject(url)))(); // in a lambda: Mono, which has no WPF, cannot load this type
 				default: return null;
 			}
 		}
