@@ -39,6 +39,7 @@ namespace TELTATRO.CatapultImportEditorExample
 				case CatapultImportExcelFile.Extension: return new CatapultImportExcelFileEditor(FindProject(url));
 				case CatapultImportFrameFile.Extension: return new CatapultImportFrameFileEditor(FindProject(url));
 				case CatapultImportMarkdownFile.Extension: return new CatapultImportMarkdownFileEditor(FindProject(url));
+				case CatapultImportWordFile.Extension: return new CatapultImportWordFileEditor(FindProject(url));
 				default: return null;
 			}
 		}

@@ -16,10 +16,9 @@ namespace TELTATRO.CatapultFrameImportUserInterfaceKit
 	}
 
 	/// <summary>Imports MIF files and books as topics in Content/, a new one at each paragraph in a NewTopicStyles style, named after it.</summary>
-	public class ImporterController : ImporterControllerBase
+	public class ImporterController : StyledImporterController
 	{
 		private CatapultImportFrameFile mFile;
-		private readonly HashSet<string> mNames = new HashSet<string>();
 
 		public ImporterController(IWin32Window owner) : base(owner) { }
 
@@ -44,8 +43,7 @@ namespace TELTATRO.CatapultFrameImportUserInterfaceKit
 			importer.ImportAsync();
 			foreach (XElement doc in importer.Documents)
 			{
-				string title = (string)doc.Attribute("Name");
-				XElement body = new XElement("body");
+				BeginTopic((string)doc.Attribute("Name"));
 				foreach (XElement para in doc.Elements("TextFlow").Elements("Para"))
 				{
 					string tag = (string)para.Element("PgfTag") ?? "";
@@ -66,42 +64,18 @@ namespace TELTATRO.CatapultFrameImportUserInterfaceKit
 						else if (name == "XRefEnd")
 							current = outer;
 					}
-					if (mFile.NewTopicStyles.Contains(tag))
-					{
-						Write(title, body);
-						body = new XElement("body");
-						title = p.Value;
-					}
-					body.Add(p);
+					AddParagraph(p, mFile.NewTopicStyles.Contains(tag));
 				}
-				Write(title, body);
+				EndTopic();
 			}
 			AddStylesToStylesheet(mFile.ImportStyles.Names);
 		}
 
-		private void Write(string title, XElement body)
-		{
-			if (!body.HasElements)
-				return;
-			string name = title.Trim().Length == 0 ? "Topic" : StyleClass(title.Trim()), unique = name;
-			for (int i = 2; !mNames.Add(unique); i++)
-				unique = name + i;
-			WriteTopic(Project.ContentFolder.AddFile(unique + ".htm"), title, body);
-		}
-
-		/// <summary>The element for a source style: as mapped (h1, p.Note or .Note), else the one given, with PreserveSourceStyles classed by the style.</summary>
 		private XElement Format(Dictionary<string, string> map, string style, string element)
 		{
 			string to;
-			if (mFile.PreserveSourceStyles)
-				to = "." + StyleClass(style);
-			else if (!map.TryGetValue(style, out to) || string.IsNullOrEmpty(to))
-				to = element;
-			int dot = to.IndexOf('.');
-			XElement e = new XElement(dot == 0 ? element : dot < 0 ? to : to.Substring(0, dot));
-			if (dot >= 0)
-				e.SetAttributeValue("class", to.Substring(dot + 1));
-			return e;
+			map.TryGetValue(style, out to);
+			return Format(style, to, mFile.PreserveSourceStyles, element);
 		}
 	}
 }

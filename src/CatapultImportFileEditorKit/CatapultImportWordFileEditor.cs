@@ -145,7 +145,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 		/// </summary>
 		/// <param name="url">url to re-open</param>
 		/// <returns>bool</returns>
-		public override bool Reopen(Url url)
+		public override bool Reopen(IUrl url)
 		{
 			this.Open(url);
 			this.mImportFile.Update(this.Document);
@@ -304,7 +304,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 		/// </summary>
 		/// <param name="url">Url to view the file from</param>
 		/// <returns>stream with loaded file</returns>
-		public override System.IO.MemoryStream SaveToMemory(Url url)
+		public override System.IO.MemoryStream SaveToMemory(IUrl url)
 		{
 			//update before saving as it may be used for import on open
 			UpdateImportDocument();

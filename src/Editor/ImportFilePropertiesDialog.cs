@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 using TELTATRO.CatapultProjectKit;
+using TELTATRO.CatapultImportUserInterfaceKit;
 using TELTATRO.CatapultMsWordImportKit;
 using TELTATRO.CatapultMsWordImportUserInterfaceKit;
 
@@ -15,7 +16,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 	{
 		IUrl mTempFolder;
 		UrlList mXmlFiles;
-		MsWordImportDocument mImportDocument;
+		CatapultImportWordFile mImportDocument;
 		MsWordImporter mImporter;
 		IUrl mPrimaryCss;
 
@@ -25,13 +26,13 @@ namespace TELTATRO.CatapultImportFileEditorKit
 			get {return mTempFolder;}
 		}
 
-		public MsWordImportDocument ImportDocument
+		public CatapultImportWordFile ImportDocument
 		{
 			get {return mImportDocument;}
 			set {mImportDocument = value; LoadImportDocument();}
 		}
 	
-		public MsWordImporter Importer
+		public CommonInterfacesKit.IImporter Importer
 		{
 			get {return mImporter;}
 		}
@@ -104,7 +105,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 			if(success) 
 			{
 				mXmlFiles = controller.XmlFiles;
-				mImporter.WordMLDocuments = controller.XmlFiles;
+				mImporter.SourceUrls = controller.XmlFiles;
 			}
 			return success;
 		}
