@@ -40,6 +40,7 @@ namespace TELTATRO.CatapultImportEditorExample
 				case CatapultImportFrameFile.Extension: return new CatapultImportFrameFileEditor(FindProject(url));
 				case CatapultImportMarkdownFile.Extension: return new CatapultImportMarkdownFileEditor(FindProject(url));
 				case CatapultImportConfluenceFile.Extension: return new Func<CatapultImportFileEditor>(() => new CatapultImportConfluenceFileEditor(FindProject(url)))(); // in a lambda: Mono, which has no WPF, cannot load this type
+				case CatapultImportWordFile.Extension: return new CatapultImportWordFileEditor(FindProject(url));
 				default: return null;
 			}
 		}
