@@ -90,18 +90,29 @@ namespace TELTATRO.CatapultProjectKit
 			return list;
 		}
 
-		protected UrlList GetUrlList(string name)
+		/// <summary>The texts of the items of a list element.</summary>
+		protected IEnumerable<string> GetTexts(string name, string item)
 		{
 			XmlElement list = GetList(name, false);
-			return list == null ? new UrlList() : new UrlList(list.SelectNodes("Url").Cast<XmlNode>().Select(n => Url.Resolve(BaseFolder, n.InnerText)));
+			return list == null ? Enumerable.Empty<string>() : list.SelectNodes(item).Cast<XmlNode>().Select(n => n.InnerText);
+		}
+
+		protected void SetTexts(string name, string item, IEnumerable<string> texts)
+		{
+			XmlElement list = GetList(name, true);
+			list.RemoveAll();
+			foreach (string text in texts)
+				list.AppendChild(mDocument.CreateElement(item)).InnerText = text;
+		}
+
+		protected UrlList GetUrlList(string name)
+		{
+			return new UrlList(GetTexts(name, "Url").Select(s => Url.Resolve(BaseFolder, s)));
 		}
 
 		protected void SetUrlList(string name, IEnumerable<Url> urls)
 		{
-			XmlElement list = GetList(name, true);
-			list.RemoveAll();
-			foreach (Url url in urls)
-				list.AppendChild(mDocument.CreateElement("Url")).InnerText = url.MakeRelativeTo(BaseFolder);
+			SetTexts(name, "Url", urls.Select(u => u.MakeRelativeTo(BaseFolder)));
 		}
 
 		public virtual object GetDefaultValue(PropertyPath path, object defValue)

@@ -23,14 +23,8 @@ namespace TELTATRO.CatapultProjectKit
 
 		public StringList NewTopicStyles
 		{
-			get { return new StringList(Root.SelectNodes("TopicStyles/Style").Cast<XmlNode>().Select(n => n.InnerText)); }
-			set
-			{
-				XmlElement list = GetList("TopicStyles", true);
-				list.RemoveAll();
-				foreach (string style in value)
-					list.AppendChild(Document.CreateElement("Style")).InnerText = style;
-			}
+			get { return new StringList(GetTexts("TopicStyles", "Style")); }
+			set { SetTexts("TopicStyles", "Style", value); }
 		}
 
 		/// <summary>Reads the maps and ImportStyles when the document is new; until then they hold the edits.</summary>
