@@ -74,7 +74,10 @@ namespace TELTATRO.CatapultImportEditorExample
 			editor.Open(url);
 			editor.OnOpenedAsync();
 			form.Text = editor.TypeLabel + " - " + form.Text;
-			form.FormClosed += (s, e) => editor.Close();
+			// Files of the project renamed outside the application
+			FileSystemWatcher watcher = new FileSystemWatcher(editor.Project.BaseUrl.ToFileSystemPath()) { IncludeSubdirectories = true, EnableRaisingEvents = true };
+			watcher.Renamed += (s, e) => editor.BeginInvoke((Action)(() => editor.OnFileRenamedOutside(e)));
+			form.FormClosed += (s, e) => { watcher.Dispose(); editor.Close(); };
 			return form;
 		}
 
