@@ -14,7 +14,7 @@ namespace TELTATRO.CatapultProjectKit
 	/// </summary>
 	public abstract class CatapultImportFile
 	{
-		private XmlDocument mDocument;
+		private XmlDocument mDocument, mLoaded;
 
 		protected CatapultImportFile(CatapultProject project)
 		{
@@ -128,7 +128,15 @@ namespace TELTATRO.CatapultProjectKit
 			if (list != null)
 				foreach (XmlElement e in list.SelectNodes("Url"))
 					GeneratedFiles.Add(new UrlTimeStamp(Url.Resolve(BaseFolder, e.InnerText), new DateTime(long.Parse(e.GetAttribute("Time")))));
+			if (mDocument != mLoaded)
+			{
+				mLoaded = mDocument;
+				LoadEdited();
+			}
 		}
+
+		/// <summary>Reads the values edited outside the document, such as style maps: once a document, so that their edits last until WriteBack.</summary>
+		protected virtual void LoadEdited() { }
 
 		public void Update(XmlDocument document)
 		{

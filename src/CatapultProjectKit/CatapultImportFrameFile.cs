@@ -11,7 +11,6 @@ namespace TELTATRO.CatapultProjectKit
 		public const string Extension = "flimpfm";
 		private readonly Dictionary<string, Dictionary<string, string>> mMaps = new[] { "ParagraphStylesMap", "CharacterStyleMap", "XRefStylesMap" }
 			.ToDictionary(n => n, n => new Dictionary<string, string>());
-		private XmlDocument mCached;
 
 		public CatapultImportFrameFile(CatapultProject project) : base(project) { }
 
@@ -27,13 +26,9 @@ namespace TELTATRO.CatapultProjectKit
 			set { SetTexts("TopicStyles", "Style", value); }
 		}
 
-		/// <summary>Reads the maps and ImportStyles when the document is new; until then they hold the edits.</summary>
-		public override void Recache()
+		/// <summary>Reads the maps and ImportStyles of a new document.</summary>
+		protected override void LoadEdited()
 		{
-			base.Recache();
-			if (mCached == Document)
-				return;
-			mCached = Document;
 			foreach (var map in mMaps)
 			{
 				map.Value.Clear();

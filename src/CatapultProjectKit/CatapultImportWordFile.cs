@@ -14,7 +14,6 @@ namespace TELTATRO.CatapultProjectKit
 	{
 		public const string Extension = "flimp";
 		private readonly Dictionary<string, StyleMap> mMaps = new[] { "ParagraphStylesMap", "CharacterStylesMap" }.ToDictionary(n => n, n => new StyleMap());
-		private XmlDocument mCached;
 
 		public CatapultImportWordFile(CatapultProject project) : base(project) { }
 
@@ -29,13 +28,9 @@ namespace TELTATRO.CatapultProjectKit
 			set { SetTexts("TopicStyles", "Style", value); }
 		}
 
-		/// <summary>Reads the maps when the document is new; until then they hold the edits.</summary>
-		public override void Recache()
+		/// <summary>Reads the maps of a new document.</summary>
+		protected override void LoadEdited()
 		{
-			base.Recache();
-			if (mCached == Document)
-				return;
-			mCached = Document;
 			foreach (var map in mMaps)
 			{
 				map.Value.Clear();
