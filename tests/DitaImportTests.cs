@@ -19,9 +19,10 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 
 		public DitaImportTests()
 		{
-			a = f.Write("S/a.dita", "<concept><title>A</title><conbody><p>x</p><note>n</note></conbody></concept>");
-			f.Write("S/t/b.dita", "<task><title>B</title><taskbody><steps><step><cmd>Do</cmd></step></steps></taskbody></task>");
-			map = f.Write("S/m.ditamap", "<map><topicref href='t/b.dita'/></map>");
+			a = f.Write("S/a.dita", "<concept><title>A</title><conbody><p>x</p><note>n<xref href='t/b.dita#s'>B</xref></note></conbody></concept>");
+			f.Write("S/t/b.dita", "<task><title>B</title><taskbody><steps><step><cmd>Do <xref href='../a.dita'>A</xref><image href='p/i.png'/></cmd></step></steps></taskbody></task>");
+			f.Write("S/t/p/i.png", "i");
+			map = f.Write("S/m.ditamap", "<map><topicref href='a.dita'/><topicref href='t/b.dita'/></map>");
 			css = f.ProjectFolder + "Content/Resources/Stylesheets/Styles.css";
 			f.Write(ImportFile, "<CatapultImport />");
 		}
@@ -41,7 +42,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Fixture.Find<ComboBox>(editor, "sync_attribute_Stylesheet").SelectedItem = css;
 			editor.PropertiesDialog.SelectPage("Stylesheet");
 			var styles = Fixture.Find<CheckedListBox>(editor, "sync_import-styles");
-			Assert.Equal(new object[] { "title", "p", "note" }, styles.Items.Cast<object>());
+			Assert.Equal(new object[] { "title", "p", "note", "xref" }, styles.Items.Cast<object>());
 			styles.SetItemChecked(2, true);
 			editor.Save();
 
@@ -56,32 +57,36 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		{
 			var editor = f.Open<CatapultImportDitaFileEditor>(ImportFile);
 			var bag = editor.PropertiesDialog.PropertyBag;
-			bag["attribute_SourceFiles"] = a + "|" + map;
+			bag["attribute_SourceFiles"] = map;
 			bag["attribute_Stylesheet"] = css;
 			bag["attribute_PreserveSourceStyles"] = true;
 			bag["import-styles"] = "<ImportStyles><Style Name='note'/></ImportStyles>";
-			editor.Save();
+			f.Answers.Enqueue(DialogResult.No);
 			await CommandRouter.TryInvoke(editor, editor, new ProjectReimportThisFileCommand(), null);
 
 			Assert.Contains("<title>A</title><link href=\"Resources/Stylesheets/Styles.css\"", Html("a.htm"));
-			Assert.EndsWith("<body><h1 class=\"title\">A</h1><p class=\"p\">x</p><div class=\"note\">n</div></body></html>", Html("a.htm"));
-			Assert.EndsWith("<body><h1 class=\"title\">B</h1><ol class=\"steps\"><li class=\"step\">Do</li></ol></body></html>", Html("t/b.htm"));
+			Assert.EndsWith("<body><h1 class=\"title\">A</h1><p class=\"p\">x</p><div class=\"note\">n<a class=\"xref\" href=\"t/b.htm#s\">B</a></div></body></html>", Html("a.htm"));
+			Assert.EndsWith("<body><h1 class=\"title\">B</h1><ol class=\"steps\"><li class=\"step\">Do <a class=\"xref\" href=\"../a.htm\">A</a><img class=\"image\" src=\"p/i.png\" /></li></ol></body></html>", Html("t/b.htm"));
 			Assert.EndsWith("\n.note { }", System.IO.File.ReadAllText(css));
-			Assert.Equal(2, Fixture.Find<CustomDataGridView>(editor, "mTable").Rows.Count);
+			Assert.Equal("i", f.Read("Project/Content/t/p/i.png"));
+			Assert.Equal(3, Fixture.Find<CustomDataGridView>(editor, "mTable").Rows.Count);
 		}
 
 		[Fact]
 		public async Task ElementsMapToXhtmlAndAMapReadsEachTopicOnce()
 		{
 			f.Write("S/c.dita", "<!DOCTYPE reference SYSTEM \"r.dtd\"><reference><title>C</title><prolog>p</prolog>"
-				+ "<refbody><section><title>S</title><ul><li><b>x</b> y</li></ul></section><note><p>n</p></note><codeblock>a\n  b</codeblock></refbody></reference>");
+				+ "<refbody><section><title>S</title><ul><li><b>x</b> y</li></ul></section><note><p>n</p></note><codeblock>a\n  b</codeblock>"
+				+ "<simpletable><sthead><stentry>h</stentry></sthead><strow><stentry>c</stentry></strow></simpletable><table><tgroup><thead><row><entry>h</entry></row></thead><tbody><row><entry>c</entry></row></tbody></tgroup></table>"
+				+ "<xref href='e.dita' scope='external'>e</xref></refbody></reference>");
 			string m = f.Write("S/n.ditamap", "<map><topicref href='c.dita#c'><topicref href='none.dita'/><topicref href='c.dita'/></topicref></map>");
 			var importer = new DitaImporter { SourceUrls = new UrlList { new Url(m) } };
 			await importer.ImportAsync();
 			Assert.Equal("c.htm", importer.Topics.Single().Path);
-			Assert.Equal("<body><h1>C</h1><div><h2>S</h2><ul><li><b>x</b> y</li></ul></div><div class=\"note\"><p>n</p></div><pre>a\n  b</pre></body>",
+			Assert.Equal("<body><h1>C</h1><div><h2>S</h2><ul><li><b>x</b> y</li></ul></div><div class=\"note\"><p>n</p></div><pre>a\n  b</pre><table><tr><td>h</td></tr><tr><td>c</td></tr></table>"
+				+ "<table><thead><tr><td>h</td></tr></thead><tbody><tr><td>c</td></tr></tbody></table><a href=\"e.dita\">e</a></body>",
 				importer.Topics.Single().Body.ToString(SaveOptions.DisableFormatting));
-			Assert.Equal(new[] { "title", "section", "ul", "li", "b", "note", "p", "codeblock" }, importer.GetStyles("paragraph"));
+			Assert.Equal(new[] { "title", "section", "ul", "li", "b", "note", "p", "codeblock", "simpletable", "sthead", "stentry", "strow", "table", "thead", "row", "entry", "tbody", "xref" }, importer.GetStyles("paragraph"));
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
@@ -28,11 +29,15 @@ namespace TELTATRO.CatapultDitaImportKit
 		private static readonly Dictionary<string, string> Map = new Dictionary<string, string>
 		{
 			{ "title", "h2" }, { "shortdesc", "p" }, { "p", "p" }, { "ul", "ul" }, { "ol", "ol" }, { "li", "li" }, { "steps", "ol" }, { "step", "li" },
-			{ "section", "div" }, { "note", "div.note" }, { "codeblock", "pre" }, { "b", "b" }, { "i", "i" }, { "codeph", "code" }, { "prolog", "" }
+			{ "section", "div" }, { "note", "div.note" }, { "codeblock", "pre" }, { "b", "b" }, { "i", "i" }, { "codeph", "code" }, { "prolog", "" },
+			{ "xref", "a" }, { "image", "img" }, { "simpletable", "table" }, { "sthead", "tr" }, { "strow", "tr" }, { "stentry", "td" },
+			{ "table", "table" }, { "thead", "thead" }, { "tbody", "tbody" }, { "row", "tr" }, { "entry", "td" }
 		};
 
 		private readonly StringList mStyles = new StringList();
 		private readonly HashSet<Url> mRead = new HashSet<Url>();
+		private Url mFile;
+		private string mPath;
 
 		public UrlList SourceUrls { get; set; }
 
@@ -41,11 +46,15 @@ namespace TELTATRO.CatapultDitaImportKit
 
 		public List<DitaTopic> Topics { get; } = new List<DitaTopic>();
 
+		/// <summary>The image files that the topics show, each by its path beside its topic (as a topic's Path).</summary>
+		public Dictionary<string, Url> Images { get; } = new Dictionary<string, Url>();
+
 		public Task ImportAsync()
 		{
 			Topics.Clear();
 			mStyles.Clear();
 			mRead.Clear();
+			Images.Clear();
 			foreach (Url source in SourceUrls)
 				Read(source, source.GetFileNameAndExtension());
 			return Task.CompletedTask;
@@ -72,6 +81,8 @@ namespace TELTATRO.CatapultDitaImportKit
 					Read(file.ToFolder().AddFile(href), Path.Combine(Path.GetDirectoryName(path), href));
 				return;
 			}
+			mFile = file;
+			mPath = path;
 			Topics.Add(new DitaTopic
 			{
 				Path = Path.ChangeExtension(path, "htm"), Title = root.Element("title")?.Value.Trim() ?? file.GetFileName(),
@@ -93,6 +104,16 @@ namespace TELTATRO.CatapultDitaImportKit
 			string[] parts = (e.Parent == e.Document.Root && name == "title" ? "h1" : to).Split('.');
 			XElement x = new XElement(parts[0], content);
 			x.SetAttributeValue("class", PreserveSourceStyles ? ImporterControllerBase.StyleClass(name) : parts.ElementAtOrDefault(1));
+			string href = (string)e.Attribute("href");
+			if (href != null && name == "image")
+			{
+				x.SetAttributeValue("src", href);
+				Url image = Url.Resolve(mFile.ToFolder(), href);
+				if (image.DoesFileExist())
+					Images[Path.Combine(Path.GetDirectoryName(mPath), href)] = image;
+			}
+			else if (href != null)
+				x.SetAttributeValue("href", (string)e.Attribute("scope") == "external" ? href : Regex.Replace(href, @"\.dita(?=#|$)", ".htm"));
 			return new[] { x };
 		}
 	}

@@ -24,6 +24,8 @@ namespace TELTATRO.CatapultDitaImportUserInterfaceKit
 			importer.ImportAsync().Wait();
 			foreach (DitaTopic topic in importer.Topics)
 				WriteTopic(Project.ContentFolder.AddFile(topic.Path), topic.Title, topic.Body);
+			foreach (var image in importer.Images)
+				System.IO.File.Copy(image.Value.ToFileSystemPath(), TempPathOf(Project.ContentFolder.AddFile(image.Key)), true);
 			AddStylesToStylesheet(file.ImportStyles.Names);
 		}
 	}

@@ -14,10 +14,9 @@ namespace TELTATRO.CatapultProjectKit
 
 		public bool PreserveSourceStyles { get { return LookupAttributeBool("PreserveSourceStyles", false); } }
 
-		public override void Recache()
+		protected override void LoadEdited()
 		{
-			base.Recache();
-			ImportStyles = new ImportStyles(Document == null ? null : GetList("ImportStyles", false)?.OuterXml);
+			ImportStyles = new ImportStyles(GetList("ImportStyles", false)?.OuterXml);
 		}
 
 		protected override void WriteBack()
