@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using TELTATRO.AppKit;
 using TELTATRO.CatapultMdiEditorApi;
-using TELTATRO.CatapultProjectImportUserInterfaceKit;
 using TELTATRO.CoreKit;
 using Xunit;
 
@@ -98,19 +97,6 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			editor.OperationManager.Redo();
 			await Import(editor);
 			Assert.Contains("<body>", File.ReadAllText(a));
-		}
-
-		private static bool Imports(string expression, params string[] tags)
-		{
-			return ImporterController.Includes(expression, new StringList(tags));
-		}
-
-		[Fact]
-		public void TheExpressionDecidesByTheTopicsConditions()
-		{
-			const string e = "include[A or B] exclude[C]";
-			Assert.True(Imports(e, "B") && Imports(e) && Imports("exclude[C]", "D"));
-			Assert.False(Imports(e, "B", "C") || Imports(e, "D"));
 		}
 	}
 }

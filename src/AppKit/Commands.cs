@@ -31,16 +31,14 @@ namespace TELTATRO.AppKit
 
 	public class CommandContext
 	{
-		public CommandContext(Command command, Control sender)
+		public CommandContext(Command command)
 		{
 			Command = command;
-			Sender = sender;
 			Enabled = true;
 			Caption = command.GetType().Name;
 		}
 
 		public Command Command { get; private set; }
-		public Control Sender { get; private set; }
 		public bool Enabled { get; set; }
 		public string Caption { get; set; }
 		public string MenuCaption { get; set; }
@@ -60,7 +58,7 @@ namespace TELTATRO.AppKit
 		/// <summary>Lets the editor handle the command, else the host application.</summary>
 		public static async Task<bool> TryInvoke(Editor editor, Control sender, Command command, object parameter)
 		{
-			CommandContext cc = new CommandContext(command, sender);
+			CommandContext cc = new CommandContext(command);
 			if (editor != null && await editor.OnCommandAsync(cc))
 				return true;
 			return await Application.Shared.OnCommandAsync(cc);

@@ -222,7 +222,6 @@ namespace TELTATRO.AppKit
 		public PropertyBag AcceptPropertyBag { get; set; }
 		public bool RememberLastTab { get; set; }
 		public IUrl TempUrl { get; set; }
-		public IList<Dialog> Pages { get { return mPages; } }
 
 		public override IEnumerable<Control> SyncControls
 		{

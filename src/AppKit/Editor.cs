@@ -74,7 +74,7 @@ namespace TELTATRO.AppKit
 		{
 			foreach (ToolStripItem item in mToolStrip.Items.Cast<ToolStripItem>().Where(i => i.Tag is Command))
 			{
-				CommandContext cc = new CommandContext((Command)item.Tag, this);
+				CommandContext cc = new CommandContext((Command)item.Tag);
 				OnUpdateCommand(cc);
 				item.Text = cc.Caption;
 				item.ToolTipText = cc.ToolTipText;

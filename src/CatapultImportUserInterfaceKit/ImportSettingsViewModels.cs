@@ -113,7 +113,7 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 		public bool IsScanning { get => mIsScanning; private set { mIsScanning = value; OnPropertyChanged("IsScanning"); } }
 
 		/// <summary>A first scan.</summary>
-		public virtual Task InitAsync() => ScanSourceFilesAsync();
+		public Task InitAsync() => ScanSourceFilesAsync();
 
 		/// <summary>Of overlapping scans, the last started wins.</summary>
 		public async Task ScanSourceFilesAsync()

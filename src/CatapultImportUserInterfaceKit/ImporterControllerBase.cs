@@ -19,10 +19,8 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 	{
 		protected ImporterControllerBase(IWin32Window owner)
 		{
-			Owner = owner;
 		}
 
-		public IWin32Window Owner { get; private set; }
 		public bool DeleteOld { get; set; }
 		public List<UrlTimeStamp> OutputFiles { get; set; }
 		public CatapultImportFile ImportDocument { get; set; }

@@ -22,7 +22,7 @@ namespace TELTATRO.CatapultImportWpfKit
 		public ImporterViewModel Importer { get; protected set; }
 
 		/// <summary>True once the last scan found files.</summary>
-		public virtual bool CanFinish => Importer?.Files.Count > 0;
+		public bool CanFinish => Importer?.Files.Count > 0;
 
 		public override void CleanUp()
 		{

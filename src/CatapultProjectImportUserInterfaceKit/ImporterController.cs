@@ -21,13 +21,6 @@ namespace TELTATRO.CatapultProjectImportUserInterfaceKit
 		public ImporterController(IWin32Window owner, CatapultImportFile importDocument, CatapultProject project, UrlList sourceFiles,
 			List<UrlTimeStamp> outputFiles, Url realTargetFolder, IUrl tempFolder, Url tempTargetFolder) : base(owner)
 		{
-			ImportDocument = importDocument;
-			Project = project;
-			SourceFiles = sourceFiles;
-			OutputFiles = outputFiles;
-			RealTargetFolder = realTargetFolder;
-			TempFolder = tempFolder;
-			TempTargetFolder = tempTargetFolder;
 		}
 
 		private CatapultImportCatapultProjectFile ImportFile { get { return (CatapultImportCatapultProjectFile)ImportDocument; } }
@@ -44,7 +37,7 @@ namespace TELTATRO.CatapultProjectImportUserInterfaceKit
 
 		protected override void Convert()
 		{
-			Url source = (SourceFiles ?? ImportFile.Files).FirstOrDefault();
+			Url source = ImportFile.Files.FirstOrDefault();
 			Url content = source?.ToFolder().AddFolder("Content");
 			if (content == null || !content.DoesDirectoryExist())
 				return;
@@ -60,7 +53,7 @@ namespace TELTATRO.CatapultProjectImportUserInterfaceKit
 		/// <summary>The condition tags of a topic: the comma-separated conditions (or MadCap:conditions) attribute of its root element.</summary>
 		public static StringList ConditionsOf(Url file)
 		{
-			if (FileExtensions.Union(FileExtensions.HtmlFile, "xhtml").Contains(file.GetExtension()))
+			if (CatapultImportHtmlFile.HtmlExtensions.Contains(file.GetExtension()))
 				using (XmlReader reader = XmlReader.Create(file.ToFileSystemPath(), new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore }))
 				{
 					reader.MoveToContent();

@@ -115,6 +115,34 @@ namespace TELTATRO.CatapultProjectKit
 			SetTexts(name, "Url", urls.Select(u => u.MakeRelativeTo(BaseFolder)));
 		}
 
+		/// <summary>The topic breaking styles of the Frame and Word imports.</summary>
+		public StringList NewTopicStyles
+		{
+			get { return new StringList(GetTexts("TopicStyles", "Style")); }
+			set { SetTexts("TopicStyles", "Style", value); }
+		}
+
+		/// <summary>Reads a list element's children &lt;Map Style="" To=""/&gt; into a style map.</summary>
+		protected void GetMaps<T>(string name, Dictionary<string, T> map, Func<XmlElement, T> to)
+		{
+			map.Clear();
+			foreach (XmlElement e in Root.SelectNodes(name + "/Map"))
+				map[e.GetAttribute("Style")] = to(e);
+		}
+
+		/// <summary>Writes a list element afresh, a child &lt;Map Style="" To="" Type=""/&gt; for each map's values in that order.</summary>
+		protected void SetMaps(string name, IEnumerable<string[]> maps)
+		{
+			XmlElement list = GetList(name, true);
+			list.RemoveAll();
+			foreach (string[] values in maps)
+			{
+				XmlElement e = (XmlElement)list.AppendChild(mDocument.CreateElement("Map"));
+				for (int i = 0; i < values.Length; i++)
+					e.SetAttribute(new[] { "Style", "To", "Type" }[i], values[i]);
+			}
+		}
+
 		public virtual object GetDefaultValue(PropertyPath path, object defValue)
 		{
 			return defValue;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml;
-using TELTATRO.CoreKit;
 
 namespace TELTATRO.CatapultProjectKit
 {
@@ -20,21 +18,11 @@ namespace TELTATRO.CatapultProjectKit
 		public ImportStyles ImportStyles { get; private set; }
 		public bool PreserveSourceStyles { get { return LookupAttributeBool("PreserveSourceStyles", false); } }
 
-		public StringList NewTopicStyles
-		{
-			get { return new StringList(GetTexts("TopicStyles", "Style")); }
-			set { SetTexts("TopicStyles", "Style", value); }
-		}
-
 		/// <summary>Reads the maps and ImportStyles of a new document.</summary>
 		protected override void LoadEdited()
 		{
 			foreach (var map in mMaps)
-			{
-				map.Value.Clear();
-				foreach (XmlElement e in Root.SelectNodes(map.Key + "/Map"))
-					map.Value[e.GetAttribute("Style")] = e.GetAttribute("To");
-			}
+				GetMaps(map.Key, map.Value, e => e.GetAttribute("To"));
 			ImportStyles = new ImportStyles(GetList("ImportStyles", false)?.OuterXml);
 		}
 
@@ -42,16 +30,7 @@ namespace TELTATRO.CatapultProjectKit
 		{
 			base.WriteBack();
 			foreach (var map in mMaps)
-			{
-				XmlElement list = GetList(map.Key, true);
-				list.RemoveAll();
-				foreach (var pair in map.Value.Where(p => !string.IsNullOrEmpty(p.Value)))
-				{
-					XmlElement e = (XmlElement)list.AppendChild(Document.CreateElement("Map"));
-					e.SetAttribute("Style", pair.Key);
-					e.SetAttribute("To", pair.Value);
-				}
-			}
+				SetMaps(map.Key, map.Value.Where(p => !string.IsNullOrEmpty(p.Value)).Select(p => new[] { p.Key, p.Value }));
 			Root.RemoveChild(GetList("ImportStyles", true));
 			Root.AppendChild(Document.ImportNode(ImportStyles.XmlDocument.DocumentElement, true));
 		}

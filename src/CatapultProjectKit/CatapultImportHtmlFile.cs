@@ -9,7 +9,10 @@ namespace TELTATRO.CatapultProjectKit
 
 		public CatapultImportHtmlFile(CatapultProject project) : base(project) { }
 
-		public override StringList ImportFilesExtension { get { return FileExtensions.Union(FileExtensions.HtmlFile, "xhtml"); } }
+		/// <summary>The extensions of the HTML files that the imports read as topics.</summary>
+		public static readonly StringList HtmlExtensions = FileExtensions.Union(FileExtensions.HtmlFile, "xhtml");
+
+		public override StringList ImportFilesExtension { get { return HtmlExtensions; } }
 
 		public UrlList Folders
 		{

@@ -10,11 +10,9 @@ namespace TELTATRO.CatapultProjectKit
 
 		public CatapultProject(Url projectFile)
 		{
-			ProjectFile = projectFile;
 			BaseUrl = projectFile.ToFolder();
 		}
 
-		public Url ProjectFile { get; private set; }
 		public Url BaseUrl { get; private set; }
 		public Url ContentFolder { get { return BaseUrl.AddFolder("Content"); } }
 

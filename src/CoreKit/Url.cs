@@ -125,7 +125,7 @@ namespace TELTATRO.CoreKit
 	public class UrlTimeStamp
 	{
 		public UrlTimeStamp(Url url, DateTime timeStamp) { Url = url; TimeStamp = timeStamp; }
-		public Url Url { get; set; }
-		public DateTime TimeStamp { get; set; }
+		public Url Url { get; }
+		public DateTime TimeStamp { get; }
 	}
 }
