@@ -18,7 +18,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		private readonly ConfluenceServer server = new ConfluenceServer("ann", "pw",
 			("DOC", "1", "A", "<a href=\"view?pageId=2\">2</a>"),
 			("DOC", "2", "B", "<a href=\"view?pageId=3\">3</a>"),
-			("DOC", "3", "C", "3"),
+			("DOC", "3", "C", "<a href=\"/x?pageId=9\">9</a>"),
 			("HR", "4", "D", "4"));
 		private readonly Host editor;
 		private readonly ConfluenceImportWizardViewModel vm;
@@ -94,6 +94,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Assert.Equal(new[] { "1.htm", "2.htm", "3.htm" }, await Import());
 			Assert.Contains("<title>A</title>", f.Read("Project/Content/1.htm"));
 			Assert.Contains("<a href=\"2.htm\">", f.Read("Project/Content/1.htm"));
+			Assert.Contains("href=\"" + server.Address + "x?pageId=9\"", f.Read("Project/Content/3.htm"));
 		}
 
 		[Fact]
@@ -102,7 +103,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			SignIn("pw");
 			Selection["1"] = true;
 			Assert.Equal(new[] { "1.htm" }, await Import());
-			Assert.Contains("pageId=2", f.Read("Project/Content/1.htm"));
+			Assert.Contains("href=\"" + server.Address + "view?pageId=2\"", f.Read("Project/Content/1.htm"));
 		}
 
 		[Fact]

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -66,7 +67,7 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 			set
 			{
 				mSpace = value;
-				Contents = Read("space/" + value + "/content", "id", "title");
+				Contents = Read("content?spaceKey=" + value + "&type=page", "id", "title");
 				OnPropertyChanged("Contents");
 			}
 		}
@@ -89,7 +90,7 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 			try
 			{
 				using (var client = new ConfluenceClient((CatapultImportConfluenceFile)ImportFile))
-					return XElement.Parse(client.Read(path)).Elements().ToDictionary(e => (string)e.Attribute(key), e => (string)e.Attribute(value));
+					return client.Read(path).Element("results").Elements().ToDictionary(e => (string)e.Element(key), e => (string)e.Element(value));
 			}
 			catch (WebException e)
 			{
@@ -99,7 +100,7 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 		}
 	}
 
-	/// <summary>Reads the REST API (rest/api/...) of the import file's server as its user, by HTTP Basic authentication.</summary>
+	/// <summary>Reads the REST API (rest/api/...) of the import file's server as its user, by HTTP Basic authentication; JSON as XML.</summary>
 	public class ConfluenceClient : WebClient
 	{
 		private readonly string mApi;
@@ -110,7 +111,11 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 			Headers[HttpRequestHeader.Authorization] = "Basic " + System.Convert.ToBase64String(Encoding.UTF8.GetBytes(file.Username + ":" + file.Password));
 		}
 
-		public string Read(string path) => DownloadString(mApi + path);
+		public XElement Read(string path)
+		{
+			using (var json = JsonReaderWriterFactory.CreateJsonReader(DownloadData(mApi + path), System.Xml.XmlDictionaryReaderQuotas.Max))
+				return XElement.Load(json);
+		}
 
 		/// <summary>Tells the user why the server could not be read, such as wrong credentials.</summary>
 		public static void Report(WebException e) => new UserAlert().ReportException("Confluence: " + e.Message);
@@ -118,11 +123,12 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 
 	/// <summary>
 	/// Fetches the chosen pages (with ImportLinkedHtmlFiles, also those they link to) as HTML files into TempFolder,
-	/// then imports these through the HTML import; a page's link to another fetched page becomes a link to its topic.
+	/// then imports these through the HTML import; a page's link to another fetched page becomes a link to its topic, any other
+	/// to the page on the server. A linked page that the server lacks is left out.
 	/// </summary>
 	public class ConfluenceImporterController : HtmlImporterController
 	{
-		private static readonly Regex PageLink = new Regex("href=\"[^\"]*pageId=(\\d+)[^\"]*\"");
+		private static readonly Regex PageLink = new Regex("href=\"([^\"]*pageId=(\\d+)[^\"]*)\"");
 
 		public ConfluenceImporterController() : base(null) { }
 
@@ -144,24 +150,34 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 		{
 			var file = (CatapultImportConfluenceFile)ImportDocument;
 			var pages = new Dictionary<string, string>();
-			var ids = new Queue<string>(SourceFiles.Select(u => u.GetFileNameAndExtension()));
+			var chosen = SourceFiles.Select(u => u.GetFileNameAndExtension()).ToList();
+			var ids = new Queue<string>(chosen);
 			using (var client = new ConfluenceClient(file))
 				while (ids.Count > 0)
 				{
 					string id = ids.Dequeue();
 					if (pages.ContainsKey(id))
 						continue;
-					pages[id] = client.Read("content/" + id);
+					XElement page;
+					try
+					{
+						page = client.Read("content/" + id + "?expand=body.view");
+					}
+					catch (WebException e) when (!chosen.Contains(id) && (e.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound)
+					{
+						continue;
+					}
+					pages[id] = "<html><head><title>" + WebUtility.HtmlEncode((string)page.Element("title")) + "</title></head><body>" + (string)page.Element("body").Element("view").Element("value") + "</body></html>";
 					if (file.ImportLinkedHtmlFiles)
 						foreach (Match link in PageLink.Matches(pages[id]))
-							ids.Enqueue(link.Groups[1].Value);
+							ids.Enqueue(link.Groups[2].Value);
 				}
 			Directory.CreateDirectory(TempFolder.ToFileSystemPath());
 			SourceFiles = new UrlList(pages.Select(page =>
 			{
 				Url url = new Url(TempFolder.ToFileSystemPath()).AddFile(page.Key + ".htm");
 				File.WriteAllText(url.ToFileSystemPath(), PageLink.Replace(page.Value,
-					link => pages.ContainsKey(link.Groups[1].Value) ? "href=\"" + link.Groups[1].Value + ".htm\"" : link.Value));
+					link => "href=\"" + (pages.ContainsKey(link.Groups[2].Value) ? link.Groups[2].Value + ".htm" : new System.Uri(new System.Uri(file.ServerAddress), link.Groups[1].Value).AbsoluteUri) + "\""));
 				return url;
 			}));
 		}

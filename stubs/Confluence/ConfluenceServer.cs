@@ -1,17 +1,19 @@
 // Stand-in for a Confluence server: serves the spaces and pages given to it over HTTP on 127.0.0.1, to one user.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
-using System.Xml.Linq;
 
 namespace TELTATRO.Stubs
 {
 	/// <summary>
-	/// GET rest/api/space lists the spaces (XML), rest/api/space/{key}/content the pages of one, rest/api/content/{id}
-	/// is a page as HTML; 401 without the user name and password by HTTP Basic authentication.
+	/// Confluence's REST API as JSON: GET rest/api/space lists the spaces, rest/api/content?spaceKey=KEY the pages of one,
+	/// rest/api/content/{id} is a page with its body.view; 401 without the user name and password by HTTP Basic authentication.
 	/// </summary>
 	public class ConfluenceServer : IDisposable
 	{
@@ -42,10 +44,10 @@ namespace TELTATRO.Stubs
 				while (true)
 				{
 					HttpListenerContext context = mListener.GetContext();
-					string answer = context.Request.Headers["Authorization"] == mAuthorization ? Answer(context.Request.Url.AbsolutePath.Split('/')) : null;
+					string answer = context.Request.Headers["Authorization"] == mAuthorization ? Answer(context.Request) : null;
 					context.Response.StatusCode = answer != null ? 200 : context.Request.Headers["Authorization"] == mAuthorization ? 404 : 401;
 					byte[] bytes = Encoding.UTF8.GetBytes(answer ?? "");
-					context.Response.ContentType = "text/html; charset=utf-8";
+					context.Response.ContentType = "application/json; charset=utf-8";
 					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 					context.Response.Close();
 				}
@@ -53,21 +55,40 @@ namespace TELTATRO.Stubs
 			catch (HttpListenerException) { } // closed
 		}
 
-		/// <summary>The answer to a path ("", "rest", "api", ...); null for none.</summary>
-		private string Answer(string[] path)
+		/// <summary>The answer to a request (rest/api/...); null for none.</summary>
+		private string Answer(HttpListenerRequest request)
 		{
-			string what = string.Join("/", path.Skip(3).Select((p, i) => i == 1 ? "*" : p));
+			string what = request.Url.AbsolutePath.Substring("/rest/api/".Length);
 			if (what == "space")
-				return new XElement("spaces", mPages.Select(p => p.Space).Distinct().Select(k => new XElement("space", new XAttribute("key", k)))).ToString();
-			if (what == "space/*/content")
-				return new XElement("pages", mPages.Where(p => p.Space == path[4]).Select(p => new XElement("page", new XAttribute("id", p.Id), new XAttribute("title", p.Title)))).ToString();
-			return mPages.Where(p => what == "content/*" && p.Id == path[4])
-				.Select(p => "<html><head><title>" + WebUtility.HtmlEncode(p.Title) + "</title></head><body>" + p.Body + "</body></html>").FirstOrDefault();
+				return Results(mPages.Select(p => p.Space).Distinct().Select(k => "\"key\":" + Quote(k) + ",\"name\":" + Quote(k)));
+			if (what == "content")
+				return Results(mPages.Where(p => p.Space == request.QueryString["spaceKey"]).Select(p => "\"id\":" + Quote(p.Id) + ",\"title\":" + Quote(p.Title)));
+			return mPages.Where(p => what == "content/" + p.Id)
+				.Select(p => "{\"id\":" + Quote(p.Id) + ",\"title\":" + Quote(p.Title) + ",\"body\":{\"view\":{\"value\":" + Quote(p.Body) + "}}}").FirstOrDefault();
 		}
+
+		private static string Results(IEnumerable<string> items) => "{\"results\":[" + string.Join(",", items.Select(i => "{" + i + "}")) + "]}";
+
+		private static string Quote(string text) => "\"" + Regex.Replace(text, "[\"\\\\\\x00-\\x1f]", c => "\\u" + ((int)c.Value[0]).ToString("x4")) + "\"";
 
 		public void Dispose()
 		{
 			mListener.Close();
+		}
+
+		/// <summary>Serves, until Enter, to user args[0] with password args[1], the folder args[2]: in a folder a space, in a file {id}.htm a page.</summary>
+		public static void Main(string[] args)
+		{
+			using (var server = new ConfluenceServer(args[0], args[1], Directory.GetDirectories(args[2]).SelectMany(space => Directory.GetFiles(space, "*.htm").Select(page =>
+			{
+				string html = File.ReadAllText(page);
+				return (Path.GetFileName(space), Path.GetFileNameWithoutExtension(page), WebUtility.HtmlDecode(Regex.Match(html, "<title>(.*?)</title>").Groups[1].Value),
+					Regex.Match(html, "<body[^>]*>(.*)</body>", RegexOptions.Singleline).Groups[1].Value);
+			})).ToArray()))
+			{
+				Console.WriteLine("Server address: " + server.Address + " (Enter stops)");
+				Console.ReadLine();
+			}
 		}
 	}
 }
