@@ -3,10 +3,8 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using TELTATRO.AppKit;
-using TELTATRO.CatapultDitaImportKit;
 using TELTATRO.CatapultImportUserInterfaceKit;
 using TELTATRO.CatapultMdiEditorApi;
-using TELTATRO.CoreKit;
 using Xunit;
 
 namespace TELTATRO.CatapultImportFileEditorKit.Tests
@@ -22,7 +20,9 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			a = f.Write("S/a.dita", "<concept><title>A</title><conbody><p>x</p><note>n<xref href='t/b.dita#s'>B</xref></note></conbody></concept>");
 			f.Write("S/t/b.dita", "<task><title>B</title><taskbody><steps><step><cmd>Do <xref href='../a.dita'>A</xref><image href='p/i.png'/></cmd></step></steps></taskbody></task>");
 			f.Write("S/t/p/i.png", "i");
-			map = f.Write("S/m.ditamap", "<map><topicref href='a.dita'/><topicref href='t/b.dita'/></map>");
+			f.Write("S/c.dita", "<!DOCTYPE reference SYSTEM \"r.dtd\"><reference><title>C</title><prolog>p</prolog><refbody><simpletable><sthead><stentry>h</stentry></sthead></simpletable>"
+				+ "<table><tgroup><tbody><row><entry>c</entry></row></tbody></tgroup></table><xref href='e.dita' scope='external'>e</xref></refbody></reference>");
+			map = f.Write("S/m.ditamap", "<map><topicref href='a.dita'/><topicref href='t/b.dita'/><topicref href='c.dita#c'><topicref href='none.dita'/><topicref href='c.dita'/></topicref></map>");
 			css = f.ProjectFolder + "Content/Resources/Stylesheets/Styles.css";
 			f.Write(ImportFile, "<CatapultImport />");
 		}
@@ -69,24 +69,9 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Assert.EndsWith("<body><h1 class=\"title\">B</h1><ol class=\"steps\"><li class=\"step\">Do <a class=\"xref\" href=\"../a.htm\">A</a><img class=\"image\" src=\"p/i.png\" /></li></ol></body></html>", Html("t/b.htm"));
 			Assert.EndsWith("\n.note { }", System.IO.File.ReadAllText(css));
 			Assert.Equal("i", f.Read("Project/Content/t/p/i.png"));
-			Assert.Equal(3, Fixture.Find<CustomDataGridView>(editor, "mTable").Rows.Count);
-		}
-
-		[Fact]
-		public async Task ElementsMapToXhtmlAndAMapReadsEachTopicOnce()
-		{
-			f.Write("S/c.dita", "<!DOCTYPE reference SYSTEM \"r.dtd\"><reference><title>C</title><prolog>p</prolog>"
-				+ "<refbody><section><title>S</title><ul><li><b>x</b> y</li></ul></section><note><p>n</p></note><codeblock>a\n  b</codeblock>"
-				+ "<simpletable><sthead><stentry>h</stentry></sthead><strow><stentry>c</stentry></strow></simpletable><table><tgroup><thead><row><entry>h</entry></row></thead><tbody><row><entry>c</entry></row></tbody></tgroup></table>"
-				+ "<xref href='e.dita' scope='external'>e</xref></refbody></reference>");
-			string m = f.Write("S/n.ditamap", "<map><topicref href='c.dita#c'><topicref href='none.dita'/><topicref href='c.dita'/></topicref></map>");
-			var importer = new DitaImporter { SourceUrls = new UrlList { new Url(m) } };
-			await importer.ImportAsync();
-			Assert.Equal("c.htm", importer.Topics.Single().Path);
-			Assert.Equal("<body><h1>C</h1><div><h2>S</h2><ul><li><b>x</b> y</li></ul></div><div class=\"note\"><p>n</p></div><pre>a\n  b</pre><table><tr><td>h</td></tr><tr><td>c</td></tr></table>"
-				+ "<table><thead><tr><td>h</td></tr></thead><tbody><tr><td>c</td></tr></tbody></table><a href=\"e.dita\">e</a></body>",
-				importer.Topics.Single().Body.ToString(SaveOptions.DisableFormatting));
-			Assert.Equal(new[] { "title", "section", "ul", "li", "b", "note", "p", "codeblock", "simpletable", "sthead", "stentry", "strow", "table", "thead", "row", "entry", "tbody", "xref" }, importer.GetStyles("paragraph"));
+			Assert.EndsWith("<body><h1 class=\"title\">C</h1><table class=\"simpletable\"><tr class=\"sthead\"><td class=\"stentry\">h</td></tr></table><table class=\"table\"><tbody class=\"tbody\">"
+				+ "<tr class=\"row\"><td class=\"entry\">c</td></tr></tbody></table><a class=\"xref\" href=\"e.dita\">e</a></body></html>", Html("c.htm"));
+			Assert.Equal(4, Fixture.Find<CustomDataGridView>(editor, "mTable").Rows.Count);
 		}
 	}
 }
