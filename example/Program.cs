@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using System.Windows.Forms.Integration;
 using TELTATRO.AppKit;
 using TELTATRO.CatapultImportFileEditorKit;
 using TELTATRO.CatapultProjectKit;
@@ -72,6 +73,8 @@ namespace TELTATRO.CatapultImportEditorExample
 			form.Controls.Add(editor);
 			editor.Init();
 			editor.Open(url);
+			if (editor.OpenPaneView() != null)
+				ShowPaneView(form, editor);
 			editor.OnOpenedAsync();
 			form.Text = editor.TypeLabel + " - " + form.Text;
 			// Files of the project renamed outside the application
@@ -79,6 +82,12 @@ namespace TELTATRO.CatapultImportEditorExample
 			watcher.Renamed += (s, e) => editor.BeginInvoke((Action)(() => editor.OnFileRenamedOutside(e)));
 			form.FormClosed += (s, e) => { watcher.Dispose(); editor.Close(); };
 			return form;
+		}
+
+		/// <summary>The editor's WPF pane (tool bar, editor, footer) in the window; a method of its own, as Mono has no WPF.</summary>
+		private static void ShowPaneView(Form form, CatapultImportFileEditor editor)
+		{
+			form.Controls.Add(new ElementHost { Dock = DockStyle.Fill, Child = (System.Windows.UIElement)editor.PaneView });
 		}
 
 		public override Task<bool> OnCommandAsync(CommandContext cc)

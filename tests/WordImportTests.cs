@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using TELTATRO.AppKit;
+using TELTATRO.CatapultImportUserInterfaceKit;
 using TELTATRO.CatapultMdiEditorApi;
 using TELTATRO.CatapultMsWordImportUserInterfaceKit;
 using TELTATRO.CatapultProjectKit;
@@ -86,12 +87,15 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		{
 			var e = Open();
 			e.Bag["attribute_SourceFiles"] = a;
-			e.Bag["attribute_TopicStyles"] = "Head";
-			e.Bag["paragraph-map_Head"] = "h1";
-			e.Bag["character-map_Strong"] = ".em";
+			await e.Vm.Importer.ScanSourceFilesAsync();
+			Assert.Equal("Head Normal Strong", string.Join(" ", e.Vm.Importer.Styles.SelectMany(k => k.Value)));
+			var styles = (StylesImportSettingsPageViewModel)e.Vm.Pages[1];
+			styles.SetTopicBreaker("Head", true);
+			styles["paragraph", "Head"] = "h1";
+			styles["character", "Strong"] = ".em";
+			Assert.Equal("True h1", styles.IsTopicBreaker("Head") + " " + styles["paragraph", "Head"]);
 			e.Bag["attribute_Stylesheet"] = "../../Content/Resources/Stylesheets/Styles.css";
 			await CommandRouter.TryInvoke(e, e, new ProjectReimportThisFileCommand(), null);
-			Assert.Equal(new[] { "Head", "Normal" }, ((WordImporterViewModel)e.Vm.Importer).Styles["paragraph"]);
 			Assert.Equal("One", e.ImportFile.GeneratedFiles.Single().Url.GetFileName());
 			Assert.Matches("Styles.css.*<body><h1>One</h1><p>See <span class=\"em\">this</span></p>", One);
 

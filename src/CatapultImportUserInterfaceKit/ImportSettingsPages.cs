@@ -57,7 +57,7 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 		}
 	}
 
-	/// <summary>WPF: the stylesheet.</summary>
+	/// <summary>WPF: the stylesheet, then the styles of the importer's scan.</summary>
 	public class StylesImportSettingsPage : StackPanel
 	{
 		public StylesImportSettingsPage()
@@ -67,6 +67,44 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 			box.SetBinding(ComboBox.TextProperty, "Stylesheet");
 			Children.Add(new Label { Content = "Stylesheet" });
 			Children.Add(box);
+			DataContextChanged += (s, e) =>
+			{
+				var model = (StylesImportSettingsPageViewModel)DataContext;
+				model.Wizard.Importer.PropertyChanged += (o, a) =>
+				{
+					if (a.PropertyName == "Styles")
+						Dispatcher.Invoke(() => ShowStyles(model));
+				};
+				ShowStyles(model);
+			};
+		}
+
+		/// <summary>Each paragraph style with a Topic Breaker check and a mapping, each character style with a mapping.</summary>
+		private void ShowStyles(StylesImportSettingsPageViewModel model)
+		{
+			Children.RemoveRange(2, Children.Count - 2);
+			foreach (var kind in model.Wizard.Importer.Styles)
+			{
+				Children.Add(new Label { Content = kind.Key == "paragraph" ? "Paragraph Styles" : "Character Styles" });
+				foreach (string style in kind.Value)
+				{
+					StackPanel row = new StackPanel { Orientation = Orientation.Horizontal, Children = { new Label { Content = style, Width = 150 } } };
+					if (kind.Key == "paragraph")
+					{
+						CheckBox breaker = new CheckBox { Content = "Topic Breaker", IsChecked = model.IsTopicBreaker(style) };
+						breaker.Click += (s, e) => model.SetTopicBreaker(style, breaker.IsChecked == true);
+						row.Children.Add(breaker);
+					}
+					TextBox mapping = new TextBox { Text = model[kind.Key, style], Width = 150 };
+					mapping.LostFocus += (s, e) =>
+					{
+						if (mapping.Text != model[kind.Key, style])
+							model[kind.Key, style] = mapping.Text;
+					};
+					row.Children.Add(mapping);
+					Children.Add(row);
+				}
+			}
 		}
 	}
 

@@ -75,6 +75,27 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 			get => GetUrls("attribute_Stylesheet").FirstOrDefault()?.ToString();
 			set => SetUrls("attribute_Stylesheet", new UrlList(value, '|'), "Stylesheet");
 		}
+
+		/// <summary>Whether a paragraph style of the importer's Styles starts a topic (attribute TopicStyles).</summary>
+		public bool IsTopicBreaker(string style) => TopicStyles.Contains(style);
+
+		public void SetTopicBreaker(string style, bool on)
+		{
+			StringList styles = TopicStyles;
+			styles.Remove(style);
+			if (on)
+				styles.Add(style);
+			Bag["attribute_TopicStyles"] = styles.Save("|");
+		}
+
+		private StringList TopicStyles => new StringList(Bag.GetString("attribute_TopicStyles"), '|');
+
+		/// <summary>The element or class (h1, p.Note, .Term) that a style of a kind ("paragraph", "character") maps to.</summary>
+		public string this[string kind, string style]
+		{
+			get => Bag[kind + "-map_" + style] is KeyValuePair<string, string> to ? to.Key : "";
+			set => Bag[kind + "-map_" + style] = value;
+		}
 	}
 
 	/// <summary>On/off options (attribute_&lt;name&gt;), titles by name.</summary>
@@ -111,6 +132,9 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 		/// <summary>Found by the last scan.</summary>
 		public UrlList Files { get; private set; } = new UrlList();
 		public bool IsScanning { get => mIsScanning; private set { mIsScanning = value; OnPropertyChanged("IsScanning"); } }
+
+		/// <summary>The styles that the last scan found, by kind ("paragraph", "character"); none where a scan finds no styles.</summary>
+		public Dictionary<string, StringList> Styles { get; protected set; } = new Dictionary<string, StringList>();
 
 		/// <summary>A first scan.</summary>
 		public virtual Task InitAsync() => ScanSourceFilesAsync();

@@ -114,9 +114,6 @@ namespace TELTATRO.CatapultMsWordImportUserInterfaceKit
 	{
 		public WordImporterViewModel(GeneralImportSettingsPageViewModel general) : base(general) { }
 
-		/// <summary>The styles that the last scan found, by kind ("paragraph", "character").</summary>
-		public Dictionary<string, StringList> Styles { get; private set; } = new Dictionary<string, StringList>();
-
 		/// <summary>One at a time, as they write the same files.</summary>
 		protected override UrlList Scan(UrlList sources)
 		{
