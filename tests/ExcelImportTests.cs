@@ -16,7 +16,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		private readonly Fixture f = new Fixture();
 		private readonly string book, css;
 
-		/// <summary>Book.xlsx, sheets One and Two: A1 a shared string in style "Good Cell", C1 inline, B2 a number.</summary>
+		/// <summary>Book.xlsx, sheets One and Two: A1 a shared string in style "Good Cell", C1 inline, B2 a number, then a boolean and dates.</summary>
 		public ExcelImportTests()
 		{
 			f.Write(ImportFile, "<CatapultImport />");
@@ -28,8 +28,8 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 				Add("workbook.xml", $"<workbook xmlns='{M}' xmlns:r='http://schemas.openxmlformats.org/officeDocument/2006/relationships'><sheet name='One' r:id='a'/><sheet name='Two' r:id='b'/></workbook>");
 				Add("_rels/workbook.xml.rels", "<Relationships><Relationship Id='a' Target='s.xml'/><Relationship Id='b' Target='/xl/s.xml'/></Relationships>");
 				Add("sharedStrings.xml", $"<sst xmlns='{M}'><si><t>x</t></si><si><t>A &amp; B</t></si></sst>");
-				Add("styles.xml", $"<styleSheet xmlns='{M}'><cellXfs><xf/><xf xfId='1'/></cellXfs><cellStyle name='Good Cell' xfId='1'/></styleSheet>");
-				Add("s.xml", $"<worksheet xmlns='{M}'><row><c r='A1' t='s' s='1'><v>1</v></c><c r='C1' t='inlineStr'><is><t>in</t></is></c></row><row><c r='B2'><v>2.5</v></c></row></worksheet>");
+				Add("styles.xml", $"<styleSheet xmlns='{M}'><numFmts><numFmt numFmtId='164' formatCode='[Red]0'/><numFmt numFmtId='165' formatCode='d/m/yy h:mm'/></numFmts><cellXfs><xf/><xf xfId='1'/><xf numFmtId='14'/><xf numFmtId='164'/><xf numFmtId='165'/></cellXfs><cellStyle name='Good Cell' xfId='1'/></styleSheet>");
+				Add("s.xml", $"<worksheet xmlns='{M}'><row><c r='A1' t='s' s='1'><v>1</v></c><c r='C1' t='inlineStr'><is><t>in</t></is></c></row><row><c r='B2'><v>2.5</v></c><c t='b'><v>1</v></c><c s='2'><v>45292</v></c><c s='3'><v>7</v></c><c s='4'><v>45292.5</v></c></row></worksheet>");
 			}
 		}
 
@@ -76,6 +76,9 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			e.Save();
 			await Import(e);
 			Assert.Equal(new[] { "One.htm" }, Directory.GetFiles(f.ProjectFolder + "Content/Book").Select(Path.GetFileName));
+			e.PropertiesDialog.SelectPage("Options");
+			e.PropertiesDialog.PropertyBag["attribute_SourceFiles"] = "";
+			Assert.Empty(Find<CheckedListBox>(e, "ExcludedSheets").Items);
 		}
 
 		[Fact]
@@ -87,7 +90,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			var html = new XmlDocument();
 			html.Load(f.ProjectFolder + "Content/Book/One.htm");
 			Assert.Equal("../Resources/Stylesheets/Styles.css", html.SelectSingleNode("//link/@href").Value);
-			Assert.Equal(new[] { "A & B", "", "in", "", "2.5" }, html.SelectNodes("//td").Cast<XmlNode>().Select(n => n.InnerText));
+			Assert.Equal(new[] { "A & B", "", "in", "", "2.5", "TRUE", "2024-01-01", "7", "2024-01-01 12:00:00" }, html.SelectNodes("//td").Cast<XmlNode>().Select(n => n.InnerText));
 			Assert.Null(html.SelectSingleNode("//@class"));
 			Assert.Equal(2, Fixture.Find<DataGridView>(e, "mTable").Rows.Count);
 		}

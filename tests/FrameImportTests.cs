@@ -23,7 +23,8 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/FrameMaker/FrameMaker.ini"), f.Write("FM/FrameMaker.ini", ""), true);
 			plugin = f.Write("FM/Plugins/CatapultPlugin.txt", "");
 			Environment.SetEnvironmentVariable("TELTATRO_SETTINGS", f.Write("settings.ini", "FrameMaker/InstallFolder=" + f.Root + "/FM"));
-			doc = f.Write("Src/a.mif", "<MIFFile 2015> # a\n<TextFlow <Para <PgfTag `Body'> <ParaLine <String `Lead'>>> <Para <PgfTag `Head_1'> <ParaLine <String `One'>>>>");
+			doc = f.Write("Src/a.mif", "<MIFFile 2015> # a\n<Tbls <Tbl <TblID 1> <TblBody <Row <Cell>>>> <Tbl <TblID 2> <TblH <Row <Cell <CellContent <Para <PgfTag `Body'> <ParaLine <String `N'>>>>>>> "
+				+ "<TblBody <Row <Cell <CellContent <Para <PgfTag `Head_1'> <ParaLine <String `x'>>>>> <Cell>>>>>\n<TextFlow <Para <PgfTag `Body'> <ParaLine <String `Lead'> <Char Tab> <Char EmDash> <ATbl 2>>> <Para <PgfTag `Head_1'> <ParaLine <String `One'>>>>");
 			f.Write("Src/ch/ch1.mif", "<TextFlow <Para <PgfTag `Head_1'> <ParaLine <String `Two'>>> <Para <PgfTag `Body'> <ParaLine <String `See '> "
 				+ "<Font <FTag `Emphasis'>> <String `this'> <Font <FTag `'>> <XRef <XRefName `Page'> > <String `p. 1'> <XRefEnd > <String ` \\q\\>'>>>>");
 			book = f.Write("Src/b.mif", "<Book 7.00>\n<BookComponent <FileName `<c\\>ch<c\\>ch1.fm'>>");
@@ -98,7 +99,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			bag["import-styles"] = "<ImportStyles><Style Name='Body' /></ImportStyles>";
 			await CommandRouter.TryInvoke(editor, editor, new ProjectReimportThisFileCommand(), null);
 			Assert.Equal(new[] { "a.htm", "One.htm", "Two.htm" }, Fixture.Find<DataGridView>(editor, "mTable").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value).OrderBy(s => s));
-			Assert.Contains("href=\"Resources/Stylesheets/Styles.css\" rel=\"stylesheet\" type=\"text/css\" /></head><body><p>Lead</p></body>", Topic("a"));
+			Assert.Contains("href=\"Resources/Stylesheets/Styles.css\" rel=\"stylesheet\" type=\"text/css\" /></head><body><p>Lead\t—</p><table><tr><td><p>N</p></td></tr><tr><td><h1>x</h1></td><td /></tr></table></body>", Topic("a"));
 			Assert.Contains("<body><h1>Two</h1><p>See <span class=\"em\">this</span><a class=\"xref\">p. 1</a> '&gt;</p></body>", Topic("Two"));
 			Assert.Contains(".Body { }", File.ReadAllText(css));
 

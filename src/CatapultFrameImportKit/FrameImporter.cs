@@ -13,7 +13,7 @@ namespace TELTATRO.CatapultFrameImportKit
 	/// <summary>Reads MIF files and the chapters of MIF books as trees of their statements: &lt;PgfTag `Body'&gt; is the element PgfTag, text Body.</summary>
 	public class FrameImporter : IImporter, IStyleScanner
 	{
-		private static readonly Regex Tokens = new Regex(@"<(\w+)|(>)|`((?:[^'\\]|\\.)*)'|#.*");
+		private static readonly Regex Tokens = new Regex(@"<(\w+)|(>)|`((?:[^'\\]|\\.)*)'|#.*|(\w+)");
 
 		public UrlList SourceUrls { get; set; }
 		public UrlList MifBooks { get; set; }
@@ -60,6 +60,8 @@ namespace TELTATRO.CatapultFrameImportKit
 					current = current.Parent ?? root;
 				else if (m.Groups[3].Success)
 					current.Add(Regex.Replace(m.Groups[3].Value, @"\\([>qQ\\t])", e => "" + ">'`\\\t"[">qQ\\t".IndexOf(e.Groups[1].Value)]));
+				else if (m.Groups[4].Success)
+					current.Add(m.Value);
 			}
 			return root;
 		}

@@ -32,6 +32,7 @@ namespace TELTATRO.CatapultMsExcelImportUserInterfaceKit
 			if (excel == null)
 				return;
 			excel.ImportAsync().Wait();
+			sync_attribute_ExcludedSheets.Items.Clear();
 			foreach (string sheet in excel.Sheets.Select(MsExcelImporter.NameOf).Where(s => !sync_attribute_ExcludedSheets.Items.Contains(s)))
 				sync_attribute_ExcludedSheets.Items.Add(sheet);
 			SetControl(sync_attribute_ExcludedSheets, RootDialog.PropertyBag[GetSyncKey(sync_attribute_ExcludedSheets)]);

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using TELTATRO.CatapultImportUserInterfaceKit;
@@ -75,17 +77,20 @@ namespace TELTATRO.CatapultMsExcelImportUserInterfaceKit
 			XElement styles = Part(zip, "xl/styles.xml") ?? new XElement("none");
 			string[] names = styles.Descendants(M + "cellXfs").Elements().Select(xf => styles.Descendants(M + "cellStyle")
 				.Where(s => (string)s.Attribute("xfId") == ((string)xf.Attribute("xfId") ?? "0")).Select(s => (string)s.Attribute("name")).FirstOrDefault()).ToArray();
+			// each cell format's being a date: built-in 14-22, or custom of d, m or y
+			var custom = styles.Descendants(M + "numFmt").ToDictionary(n => (int)n.Attribute("numFmtId"), n => Regex.IsMatch(Regex.Replace((string)n.Attribute("formatCode"), "\\[.*?]|\".*?\"", ""), "[dmyDMY]"));
+			bool[] dates = styles.Descendants(M + "cellXfs").Elements().Select(xf => (int?)xf.Attribute("numFmtId") ?? 0).Select(id => id >= 14 && id <= 22 || custom.TryGetValue(id, out bool date) && date).ToArray();
 			return new XElement("Workbook", new XAttribute("Name", name), book.Descendants(M + "sheet").Select(sheet =>
 			{
 				string target = targets[(string)sheet.Attribute(R + "id")];
 				XElement data = Part(zip, target.StartsWith("/") ? target.Substring(1) : "xl/" + target);
 				return new XElement("Sheet", new XAttribute("Name", (string)sheet.Attribute("name")),
-					data.Descendants(M + "row").Select(row => new XElement("Row", Cells(row, strings, names))));
+					data.Descendants(M + "row").Select(row => new XElement("Row", Cells(row, strings, names, dates))));
 			}));
 		}
 
-		/// <summary>A row's cells, an empty one for each column skipped: shared and inline strings, else the value as written.</summary>
-		private static IEnumerable<XElement> Cells(XElement row, List<string> strings, string[] styles)
+		/// <summary>A row's cells, an empty one for each column skipped: shared and inline strings, TRUE/FALSE, dates, else the value as written.</summary>
+		private static IEnumerable<XElement> Cells(XElement row, List<string> strings, string[] styles, bool[] dates)
 		{
 			int column = 0;
 			foreach (XElement c in row.Elements(M + "c"))
@@ -96,8 +101,15 @@ namespace TELTATRO.CatapultMsExcelImportUserInterfaceKit
 				string type = (string)c.Attribute("t"), value = (string)c.Element(M + "v");
 				int style = (int?)c.Attribute("s") ?? 0;
 				yield return new XElement("Cell", style < styles.Length && styles[style] != null ? new XAttribute("Style", styles[style]) : null,
-					type == "s" ? strings[int.Parse(value)] : type == "inlineStr" ? Text(c.Element(M + "is")) : value);
+					type == "s" ? strings[int.Parse(value)] : type == "inlineStr" ? Text(c.Element(M + "is")) : type == "b" ? (value == "1" ? "TRUE" : "FALSE")
+					: style < dates.Length && dates[style] && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double serial) ? Date(serial) : value);
 			}
+		}
+
+		/// <summary>A date serial as its date and time, or either alone.</summary>
+		private static string Date(double serial)
+		{
+			return DateTime.FromOADate(serial).ToString(serial < 1 ? "HH:mm:ss" : serial % 1 == 0 ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 		}
 
 		protected override void Convert()
