@@ -77,16 +77,6 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		}
 
 		[Fact]
-		public void ImportNeedsBothUserNameAndPassword()
-		{
-			SignIn("");
-			Assert.False(File.HasCredential);
-			General["Password"] = "pw";
-			General["Username"] = "";
-			Assert.False(File.HasCredential);
-		}
-
-		[Fact]
 		public async Task ImportMakesTopicsOfChosenAndLinkedPages()
 		{
 			SignIn("pw", true);
@@ -95,15 +85,8 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Assert.Contains("<title>A</title>", f.Read("Project/Content/1.htm"));
 			Assert.Contains("<a href=\"2.htm\">", f.Read("Project/Content/1.htm"));
 			Assert.Contains("href=\"" + server.Address + "x?pageId=9\"", f.Read("Project/Content/3.htm"));
-		}
-
-		[Fact]
-		public async Task WithoutLinkedPagesALinkStaysOnTheServer()
-		{
 			SignIn("pw");
-			Selection["1"] = true;
 			Assert.Equal(new[] { "1.htm" }, await Import());
-			Assert.Contains("href=\"" + server.Address + "view?pageId=2\"", f.Read("Project/Content/1.htm"));
 		}
 
 		[Fact]

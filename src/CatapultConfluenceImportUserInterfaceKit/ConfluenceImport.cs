@@ -18,15 +18,12 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 {
 	/// <summary>
 	/// Confluence import pages: General (server, user name, password), WorkspaceSelection and AdvancedOptions.
-	/// The skip flags are kept for the host's wizard; the editor shows every page.
+	/// The editor shows every page, whatever the skip flags say.
 	/// </summary>
 	public class ConfluenceImportWizardViewModel : WizardViewModel
 	{
 		public ConfluenceImportWizardViewModel(CatapultImportConfluenceFile importFile, PropertyBag bag, bool skipWorkspaceSelectionPage, bool skipGettingMoreContentPage, bool skipAdvancedOptionsPage)
 		{
-			SkipWorkspaceSelectionPage = skipWorkspaceSelectionPage;
-			SkipGettingMoreContentPage = skipGettingMoreContentPage;
-			SkipAdvancedOptionsPage = skipAdvancedOptionsPage;
 			Pages.Add(new GeneralImportSettingsPageViewModel(this, importFile, bag, null)
 			{
 				Fields = { { "ServerAddress", "Server" }, { "Username", "User name" }, { "Password", "Password" } }
@@ -35,10 +32,6 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 			Pages.Add(new AdvancedImportSettingsPageViewModel(this, importFile, bag,
 				new Dictionary<string, string> { { "ImportLinkedHtmlFiles", "Import also the pages that they link to" } }));
 		}
-
-		public bool SkipWorkspaceSelectionPage { get; }
-		public bool SkipGettingMoreContentPage { get; }
-		public bool SkipAdvancedOptionsPage { get; }
 	}
 
 	/// <summary>The server's spaces and the pages of the one shown; the pages chosen, by id, are the import file's Files.</summary>
