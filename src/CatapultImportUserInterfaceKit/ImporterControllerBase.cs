@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -30,6 +31,24 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 		public Url RealTargetFolder { get; set; }
 		public IUrl TempFolder { get; set; }
 		public Url TempTargetFolder { get; set; }
+
+		/// <summary>The XML files that a scan made in TempFolder, one a source read.</summary>
+		public UrlList XmlFiles { get; private set; }
+
+		/// <summary>Starts a scan of the sources (Word, Excel): no XML files yet; TempFolder, made.</summary>
+		protected Url StartScan()
+		{
+			XmlFiles = new UrlList();
+			Directory.CreateDirectory(TempFolder.ToFileSystemPath());
+			return new Url(TempFolder.ToFileSystemPath());
+		}
+
+		/// <summary>A part of a zip (.docx, .xlsx) as XML; null where it has none.</summary>
+		protected static XElement Part(ZipArchive zip, string name)
+		{
+			using (Stream s = zip.GetEntry(name)?.Open())
+				return s == null ? null : XElement.Load(s);
+		}
 
 		/// <summary>Writes the topics and other files of the import under TempTargetFolder.</summary>
 		protected abstract void Convert();

@@ -31,20 +31,16 @@ namespace TELTATRO.CatapultMsExcelImportUserInterfaceKit
 
 		public ImporterController(IWin32Window owner) : base(owner) { }
 
-		/// <summary>The XML files that ScanSourceFiles made, one a workbook read.</summary>
-		public UrlList XmlFiles { get; private set; }
-
 		/// <summary>Reads each workbook listed into an XML file in TempFolder; false where one could not be read.</summary>
 		public bool ScanSourceFiles()
 		{
-			XmlFiles = new UrlList();
-			Directory.CreateDirectory(TempFolder.ToFileSystemPath());
+			Url folder = StartScan();
 			bool read = true;
 			foreach (Url source in SourceFiles)
 			{
 				try
 				{
-					Url xml = new Url(Path.Combine(TempFolder.ToFileSystemPath(), source.GetFileName() + ".xml"));
+					Url xml = folder.AddFile(source.GetFileName() + ".xml");
 					using (ZipArchive zip = new ZipArchive(File.OpenRead(source.ToFileSystemPath())))
 						ReadWorkbook(zip, source.GetFileName()).Save(xml.ToFileSystemPath());
 					XmlFiles.Add(xml);
@@ -55,12 +51,6 @@ namespace TELTATRO.CatapultMsExcelImportUserInterfaceKit
 				}
 			}
 			return read;
-		}
-
-		private static XElement Part(ZipArchive zip, string name)
-		{
-			ZipArchiveEntry entry = zip.GetEntry(name);
-			return entry == null ? null : XElement.Load(entry.Open());
 		}
 
 		private static string Text(XElement e)

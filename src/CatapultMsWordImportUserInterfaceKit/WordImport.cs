@@ -26,28 +26,17 @@ namespace TELTATRO.CatapultMsWordImportUserInterfaceKit
 
 		public ImporterController(IWin32Window owner) : base(owner) { }
 
-		/// <summary>Made by ScanSourceFiles in TempFolder.</summary>
-		public UrlList XmlFiles { get; private set; }
-
 		/// <summary>Writes the styles and document parts of each .docx into one WordML file; false where none exists.</summary>
 		public bool ScanSourceFiles()
 		{
-			XmlFiles = new UrlList();
-			Url folder = new Url(TempFolder.ToFileSystemPath());
-			Directory.CreateDirectory(folder.ToFileSystemPath());
+			Url folder = StartScan();
 			foreach (Url source in SourceFiles.Where(u => u.DoesFileExist()))
 				using (ZipArchive zip = new ZipArchive(File.OpenRead(source.ToFileSystemPath())))
 				{
 					XmlFiles.Add(folder.AddFile(source.GetFileName() + ".xml"));
-					new XElement(MsWordImporter.W + "wordDocument", Part(zip, "styles"), Part(zip, "document")?.Elements()).Save(XmlFiles.Last().ToFileSystemPath());
+					new XElement(MsWordImporter.W + "wordDocument", Part(zip, "word/styles.xml"), Part(zip, "word/document.xml")?.Elements()).Save(XmlFiles.Last().ToFileSystemPath());
 				}
 			return XmlFiles.Count > 0;
-		}
-
-		private static XElement Part(ZipArchive zip, string name)
-		{
-			using (Stream s = zip.GetEntry("word/" + name + ".xml")?.Open())
-				return s == null ? null : XElement.Load(s);
 		}
 
 		protected override void Convert()
