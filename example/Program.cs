@@ -76,7 +76,8 @@ namespace TELTATRO.CatapultImportEditorExample
 			form.Text = editor.TypeLabel + " - " + form.Text;
 			// Files of the project renamed outside the application
 			FileSystemWatcher watcher = new FileSystemWatcher(editor.Project.BaseUrl.ToFileSystemPath()) { IncludeSubdirectories = true, EnableRaisingEvents = true };
-			watcher.Renamed += (s, e) => editor.BeginInvoke((Action)(() => editor.OnFileRenamedOutside(e)));
+			watcher.Renamed += (s, e) => editor.BeginInvoke((Action)(() => editor.OnFileRenamedOutside(!Directory.Exists(e.FullPath) ? e
+				: new RenamedEventArgs(e.ChangeType, watcher.Path, e.Name + Path.DirectorySeparatorChar, e.OldName + Path.DirectorySeparatorChar))));
 			form.FormClosed += (s, e) => { watcher.Dispose(); editor.Close(); };
 			return form;
 		}

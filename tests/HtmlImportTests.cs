@@ -37,7 +37,6 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		{
 			Fixture.Find<TextBox>(editor, "sync_attribute_TopicsFolder").Text = "Content/Imported/";
 			Fixture.Find<CheckBox>(editor, "sync_attribute_ImportResources").Checked = true;
-			Fixture.Find<TextBox>(editor, "sync_attribute_ResourcesFolder").Text = "Content/Images/";
 			Fixture.Find<ComboBox>(editor, "sync_attribute_Stylesheet").Text = stylesheet;
 		}
 
@@ -98,9 +97,9 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			html.Load(topic);
 			Assert.Equal("A & B", html.SelectSingleNode("/html/head/title").InnerText);
 			Assert.Equal("../Resources/Stylesheets/Styles.css", html.SelectSingleNode("//link/@href").Value);
-			Assert.Equal("../Images/p.png", html.SelectSingleNode("//img/@src").Value);
-			Assert.Equal("Folder/c.htm#top", html.SelectSingleNode("//a/@href").Value);
-			Assert.True(File.Exists(Path.Combine(f.ProjectFolder, "Content/Images/p.png")));
+			Assert.Equal("../Resources/p.png", html.SelectSingleNode("//img/@src").Value);
+			Assert.Equal("c.htm#top", html.SelectSingleNode("//a/@href").Value);
+			Assert.True(File.Exists(Path.Combine(f.ProjectFolder, "Content/Resources/p.png")));
 			Assert.True(File.Exists(Path.Combine(f.ProjectFolder, "Content/Imported/c.htm")));
 
 			var table = Fixture.Find<CustomDataGridView>(editor, "mTable");
@@ -120,6 +119,10 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			await Import(editor);
 			Assert.False(File.Exists(topic));
 			Assert.Equal(new[] { "c.htm" }, editor.ImportFile.GeneratedFiles.Select(g => g.Url.GetFileNameAndExtension()));
+
+			editor.PropertiesDialog.PropertyBag["attribute_SourceFiles"] = f.Write("Sources/x.html", "\u0001");
+			command.PerformClick();
+			Assert.True(System.Threading.SpinWait.SpinUntil(() => f.Messages.Last().Contains("0x01"), 9000), f.Messages.Last());
 		}
 
 		[Fact]

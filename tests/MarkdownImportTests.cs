@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
 using TELTATRO.AppKit;
 using TELTATRO.CatapultImportUserInterfaceKit;
 using TELTATRO.CatapultMarkdownImportUserInterfaceKit;
+using TELTATRO.CatapultMdiEditorApi;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CoreKit;
 using Xunit;
@@ -17,26 +19,33 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 	{
 		private const string Md = "Project/Project/Imports/Md.flimpmd";
 		private readonly Fixture f = new Fixture();
-		private readonly Host host = new Host();
+		private readonly Host host;
 		private readonly CatapultImportMarkdownFile file;
 		private readonly MarkdownImportWizardViewModel vm;
 		private readonly string a, c, css;
 
-		private class Host : PropertiesEditor
+		private class Host : CatapultImportMarkdownFileEditor
 		{
-			public override string RegistryRoot { get { return ""; } }
-			protected override void LoadPropertyPages() { }
+			public Host(CatapultProject p) : base(p) { }
+			public MarkdownImportWizardViewModel Vm;
+
+			protected override void LoadPropertyPages()
+			{
+				Vm = new MarkdownImportWizardViewModel((CatapultImportMarkdownFile)ImportFile, PropertiesDialog.PropertyBag, true, false, false);
+				typeof(CatapultImportMarkdownFileEditor).GetField("_viewModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, Vm);
+			}
 		}
 
 		public MarkdownImportTests()
 		{
-			a = f.Write("Sources/a.md", "# A & B\n\n| h |\n|---|\n| 1 |\n");
+			a = f.Write("Sources/a.md", "# A & B\n[c](F/c.md#x)\n\n| h |\n|---|\n| 1 |\n");
 			c = f.Write("Sources/F/c.md", "c <br>");
 			css = f.ProjectFolder + "Content/Resources/Stylesheets/Styles.css";
 			f.Write(Md, "<CatapultImport SourceFiles='../../../Sources/a.md' Stylesheet='../../Content/Resources/Stylesheets/Styles.css' />");
+			host = new Host(new CatapultProject(new Url(f.ProjectFolder + "P.flprj")));
 			host.Open(new Url(Path.Combine(f.Root, Md)));
-			file = new CatapultImportMarkdownFile(new CatapultProject(new Url(f.ProjectFolder + "P.flprj"))) { Document = host.Document, SourceUrl = host.CurrentUrl };
-			vm = new MarkdownImportWizardViewModel(file, host.PropertiesDialog.PropertyBag, true, false, false);
+			file = (CatapultImportMarkdownFile)host.ImportFile;
+			vm = host.Vm;
 		}
 
 		public void Dispose() { host.Dispose(); f.Dispose(); }
@@ -46,8 +55,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		private async Task<XmlDocument> Import()
 		{
 			await vm.Importer.ScanSourceFilesAsync();
-			vm.Importer.UpdateImportDocument();
-			await new MarkdownImporterController { DeleteOld = true, OutputFiles = file.GeneratedFiles, ImportDocument = file, SourceFiles = file.Files, Project = file.Project, PrimaryCss = file.Stylesheet }.ImportAsync();
+			await CommandRouter.TryInvoke(host, host, new ProjectReimportThisFileCommand(), null);
 			var html = new XmlDocument();
 			html.Load(f.ProjectFolder + "Content/a.htm");
 			return html;
@@ -70,8 +78,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Page<AdvancedImportSettingsPageViewModel>()["UseAdvancedExtensions"] = true;
 			Assert.True(host.HasChangesToSave());
 			await vm.Importer.ScanSourceFilesAsync();
-			vm.Importer.UpdateImportDocument();
-			file.Save();
+			host.Save();
 			Assert.Equal("<CatapultImport SourceFiles=\"../../../Sources/F/c.md\" UseAdvancedExtensions=\"True\">" +
 				"<Files><Url>../../../Sources/F/c.md</Url></Files><GeneratedFiles /></CatapultImport>", XElement.Load(Path.Combine(f.Root, Md)).ToString(SaveOptions.DisableFormatting));
 
@@ -94,6 +101,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Assert.Equal("A & B", html.SelectSingleNode("/html/head/title").InnerText);
 			Assert.Equal("Resources/Stylesheets/Styles.css", html.SelectSingleNode("//link/@href").Value);
 			Assert.NotNull(html.SelectSingleNode("//table"));
+			Assert.Equal("c.htm#x", html.SelectSingleNode("//a/@href").Value);
 			Assert.Equal(new[] { "a.htm", "c.htm" }, file.GeneratedFiles.Select(g => g.Url.GetFileNameAndExtension()));
 		}
 

@@ -15,7 +15,11 @@ namespace TELTATRO.AppKit
 		public ToolStripItem AddTo(Editor editor, ToolStrip strip)
 		{
 			ToolStripButton button = new ToolStripButton(GetType().Name) { Name = GetType().Name, Tag = this };
-			button.Click += async (s, e) => await CommandRouter.TryInvoke(editor, editor, this, null);
+			button.Click += async (s, e) =>
+			{
+				try { await CommandRouter.TryInvoke(editor, editor, this, null); }
+				catch (System.Exception x) { editor.UA.ReportException(x.Message); }
+			};
 			strip.Items.Add(button);
 			return button;
 		}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -32,7 +33,7 @@ namespace TELTATRO.CatapultHtmlImportUserInterfaceKit
 
 		private bool ImportResources
 		{
-			get { return ResourcesFolder != null && (ImportDocument as CatapultImportHtmlFile)?.ImportResources == true; }
+			get { return (ImportDocument as CatapultImportHtmlFile)?.ImportResources == true; }
 		}
 
 		private Url InProject(Url url, string defValue)
@@ -46,6 +47,7 @@ namespace TELTATRO.CatapultHtmlImportUserInterfaceKit
 			Url topics = InProject(TopicsFolder, "Content/");
 			Url resources = InProject(ResourcesFolder, "Content/Resources/");
 			StringList extensions = FileExtensions.Union(FileExtensions.HtmlFile, "xhtml");
+			var made = new Dictionary<Url, Url>();
 			foreach (Url source in SourceFiles)
 			{
 				var files = !source.IsFolderPath ? new UrlList { source } : !source.DoesDirectoryExist() ? new UrlList()
@@ -53,13 +55,14 @@ namespace TELTATRO.CatapultHtmlImportUserInterfaceKit
 				foreach (Url file in files.Where(f => f.DoesFileExist()))
 				{
 					string relative = source.IsFolderPath ? file.MakeRelativeTo(source) : file.GetFileNameAndExtension();
-					Url target = topics.AddFile(Path.ChangeExtension(relative, "htm"));
-					ImportTopic(file, target, resources);
+					made[file] = topics.AddFile(Path.ChangeExtension(relative, "htm"));
 				}
 			}
+			foreach (var topic in made)
+				ImportTopic(topic.Key, topic.Value, resources, made);
 		}
 
-		private void ImportTopic(Url source, Url target, Url resources)
+		private void ImportTopic(Url source, Url target, Url resources, Dictionary<Url, Url> made)
 		{
 			HtmlAgilityPack.HtmlDocument html = new HtmlAgilityPack.HtmlDocument();
 			html.Load(source.ToFileSystemPath());
@@ -71,7 +74,9 @@ namespace TELTATRO.CatapultHtmlImportUserInterfaceKit
 				if (path.Length == 0 || path.Contains(":") || path.StartsWith("/"))
 					continue;
 				Url linked = source.ToFolder().AddFile(path);
-				if (FileExtensions.Union(FileExtensions.HtmlFile, "xhtml").Contains(linked.GetExtension()))
+				if (made.ContainsKey(linked))
+					link.Value = made[linked].MakeRelativeTo(target.ToFolder()) + link.Value.Substring(path.Length);
+				else if (FileExtensions.Union(FileExtensions.HtmlFile, "xhtml").Contains(linked.GetExtension()))
 					link.Value = Path.ChangeExtension(path, "htm") + link.Value.Substring(path.Length);
 				else if (ImportResources && linked.DoesFileExist())
 				{

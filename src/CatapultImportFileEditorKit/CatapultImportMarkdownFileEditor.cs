@@ -227,6 +227,8 @@ namespace TELTATRO.CatapultImportFileEditorKit
 			return true;
 		}
 
+		protected override int GetImportFileCount() => this._viewModel.Importer.Files.Count;
+
 		private void UpdateImportDocument()
 		{
 			((MarkdownImporterViewModel)this._viewModel.Importer).UpdateImportDocument();

@@ -48,6 +48,13 @@ namespace TELTATRO.CatapultMarkdownImportUserInterfaceKit
 				StringWriter xml = new StringWriter();
 				html.Save(xml);
 				XElement body = XElement.Parse(xml.ToString(), LoadOptions.PreserveWhitespace);
+				foreach (XAttribute href in body.Descendants("a").Attributes("href").Where(h => !h.Value.Contains(":")))
+				{
+					string path = href.Value.Split('#')[0];
+					Url linked = file.ToFolder().AddFile(path);
+					if (SourceFiles.Contains(linked))
+						href.Value = linked.GetFileName() + ".htm" + href.Value.Substring(path.Length);
+				}
 				WriteTopic(Project.ContentFolder.AddFile(file.GetFileName() + ".htm"), body.Element("h1")?.Value ?? file.GetFileName(), body);
 			}
 		}
