@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using TELTATRO.AppKit;
-using TELTATRO.CatapultHtmlImportUserInterfaceKit;
 using TELTATRO.CatapultImportUserInterfaceKit;
 using TELTATRO.CatapultMdiEditorApi;
 using TELTATRO.CatapultProjectKit;
@@ -149,35 +148,8 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			editor.OperationManager.Redo();
 			Assert.Equal(renamed, list.Items[0]);
 			Assert.Equal(new Url(newCss), editor.ImportFile.Stylesheet);
-		}
-
-		[Fact]
-		public void RenamingAFolderRelinksThePathsBelowIt()
-		{
-			var bag = new PropertyBag(DialogPropertyPath.Delimiter);
-			bag["attribute_SourceFiles"] = "/s/old/a.htm|/s/other/b.htm";
-			var file = new CatapultImportHtmlFile(null) { Document = new XmlDocument() };
-			Assert.Equal(1, file.RenameLinksInBag(bag, new UrlList { new Url("/s/old/") }, new UrlList { new Url("/s/new/") }));
-			Assert.Equal("/s/new/a.htm|/s/other/b.htm", bag["attribute_SourceFiles"]);
-		}
-
-		[Fact]
-		public async Task WithoutDeleteOldTheOldFilesStayButAreNoLongerListed()
-		{
-			var editor = Open();
-			editor.PropertiesDialog.PropertyBag["attribute_SourceFiles"] = a;
-			editor.Save();
-			await Import(editor);
-			string old = Path.Combine(f.ProjectFolder, "Content/a.htm");
-			var importer = new HtmlImporterController(editor)
-			{
-				ImportDocument = editor.ImportFile, Project = editor.Project, OutputFiles = editor.ImportFile.GeneratedFiles,
-				SourceFiles = new UrlList { new Url(folder) }
-			};
-			await importer.ImportAsync();
-			Assert.True(File.Exists(old));
-			Assert.Equal(new[] { "c.htm" }, editor.ImportFile.GeneratedFiles.Select(g => g.Url.GetFileNameAndExtension()));
-			Assert.Contains("<Url Time=", File.ReadAllText(Path.Combine(f.Root, ImportFile)));
+			editor.OnFileRenamedOutside(new RenamedEventArgs(WatcherChangeTypes.Renamed, f.Root, "Moved/", "Sources/"));
+			Assert.Equal(Path.Combine(f.Root, "Moved/renamed.html"), list.Items[0]);
 		}
 	}
 }

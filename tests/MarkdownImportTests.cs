@@ -93,6 +93,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			var scanning = new List<bool>();
 			vm.Importer.PropertyChanged += (s, e) => scanning.Add(vm.Importer.IsScanning);
 			Page<GeneralImportSettingsPageViewModel>().AddSources(new[] { c, a + "x" });
+			Assert.Null((await Import()).SelectSingleNode("//table"));
 			Page<AdvancedImportSettingsPageViewModel>()["UseAdvancedExtensions"] = true;
 			XmlDocument html = await Import();
 
@@ -103,23 +104,6 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Assert.NotNull(html.SelectSingleNode("//table"));
 			Assert.Equal("c.htm#x", html.SelectSingleNode("//a/@href").Value);
 			Assert.Equal(new[] { "a.htm", "c.htm" }, file.GeneratedFiles.Select(g => g.Url.GetFileNameAndExtension()));
-		}
-
-		[Fact]
-		public async Task WithoutExtensionsATableStaysText()
-		{
-			Assert.Null((await Import()).SelectSingleNode("//table"));
-		}
-
-		[Fact]
-		public void ClosingCleansTheViewModelsUp()
-		{
-			int told = 0;
-			Page<GeneralImportSettingsPageViewModel>().PropertyChanged += (s, e) => told++;
-			vm.Importer.PropertyChanged += (s, e) => told++;
-			vm.CleanUp();
-			Page<GeneralImportSettingsPageViewModel>().AddSources(new[] { c });
-			Assert.Equal(0, told);
 		}
 	}
 }

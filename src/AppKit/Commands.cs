@@ -12,7 +12,7 @@ namespace TELTATRO.AppKit
 			strip.Items.Add(new ToolStripSeparator());
 		}
 
-		public ToolStripItem AddTo(Editor editor, ToolStrip strip)
+		public void AddTo(Editor editor, ToolStrip strip)
 		{
 			ToolStripButton button = new ToolStripButton(GetType().Name) { Name = GetType().Name, Tag = this };
 			button.Click += async (s, e) =>
@@ -21,7 +21,6 @@ namespace TELTATRO.AppKit
 				catch (System.Exception x) { editor.UA.ReportException(x.Message); }
 			};
 			strip.Items.Add(button);
-			return button;
 		}
 	}
 

@@ -46,12 +46,11 @@ namespace TELTATRO.CatapultHtmlImportUserInterfaceKit
 		{
 			Url topics = InProject(TopicsFolder, "Content/");
 			Url resources = InProject(ResourcesFolder, "Content/Resources/");
-			StringList extensions = FileExtensions.Union(FileExtensions.HtmlFile, "xhtml");
 			var made = new Dictionary<Url, Url>();
 			foreach (Url source in SourceFiles)
 			{
 				var files = !source.IsFolderPath ? new UrlList { source } : !source.DoesDirectoryExist() ? new UrlList()
-					: FileSystem.Shared.CollectFiles(source, Url.ExtensionListToPatternList(extensions), FileTreeOperation.TreeFilesAndFolders, HiddenAttributeOperation.DontReportHidden);
+					: FileSystem.Shared.CollectFiles(source, Url.ExtensionListToPatternList(CatapultImportHtmlFile.HtmlExtensions), FileTreeOperation.TreeFilesAndFolders, HiddenAttributeOperation.DontReportHidden);
 				foreach (Url file in files.Where(f => f.DoesFileExist()))
 				{
 					string relative = source.IsFolderPath ? file.MakeRelativeTo(source) : file.GetFileNameAndExtension();
@@ -76,7 +75,7 @@ namespace TELTATRO.CatapultHtmlImportUserInterfaceKit
 				Url linked = source.ToFolder().AddFile(path);
 				if (made.ContainsKey(linked))
 					link.Value = made[linked].MakeRelativeTo(target.ToFolder()) + link.Value.Substring(path.Length);
-				else if (FileExtensions.Union(FileExtensions.HtmlFile, "xhtml").Contains(linked.GetExtension()))
+				else if (CatapultImportHtmlFile.HtmlExtensions.Contains(linked.GetExtension()))
 					link.Value = Path.ChangeExtension(path, "htm") + link.Value.Substring(path.Length);
 				else if (ImportResources && linked.DoesFileExist())
 				{
