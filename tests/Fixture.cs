@@ -21,6 +21,12 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		public readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
 		private readonly List<Form> mForms = new List<Form>();
 
+		static Fixture()
+		{
+			// Mono's TabControl throws on a focus message once its pages are gone (a window that a test disposed); unhandled, Mono closes every window.
+			System.Windows.Forms.Application.ThreadException += (s, e) => { };
+		}
+
 		public Fixture()
 		{
 			// No message loop runs in a test: awaits go on where they are, not through one.
