@@ -50,7 +50,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		{
 			General["ServerAddress"] = server.Address;
 			General["Username"] = "ann";
-			General["Password"] = password;
+			File.Password = password;
 			Page<AdvancedImportSettingsPageViewModel>("AdvancedOptions")["ImportLinkedHtmlFiles"] = linked;
 		}
 
@@ -65,6 +65,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 		{
 			SignIn("pw", true);
 			Assert.True(File.HasCredential);
+			server.Limit = 1;
 			Selection.Connect();
 			Assert.Equal(new[] { "DOC", "HR" }, Selection.Spaces);
 			Selection.Space = "DOC";
@@ -72,8 +73,12 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Selection["1"] = Selection["3"] = true;
 			Selection["1"] = false;
 			editor.Save();
-			Assert.Equal("<CatapultImport ServerAddress=\"" + server.Address + "\" Username=\"ann\" Password=\"pw\" ImportLinkedHtmlFiles=\"True\">" +
-				"<Files><Url>3</Url></Files><Folders /><GeneratedFiles /></CatapultImport>", XElement.Load(Path.Combine(f.Root, Conf)).ToString(SaveOptions.DisableFormatting));
+			var saved = XElement.Load(Path.Combine(f.Root, Conf));
+			Assert.Equal("pw", File.Password);
+			Assert.DoesNotContain("pw", saved.Attribute("Password").Value);
+			saved.Attribute("Password").Remove();
+			Assert.Equal("<CatapultImport ServerAddress=\"" + server.Address + "\" Username=\"ann\" ImportLinkedHtmlFiles=\"True\">" +
+				"<Files><Url>3</Url></Files><Folders /><GeneratedFiles /></CatapultImport>", saved.ToString(SaveOptions.DisableFormatting));
 		}
 
 		[Fact]

@@ -20,9 +20,10 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 
 		public HtmlImportTests()
 		{
-			a = f.Write("Sources/a.html", "<html><head><title>A &amp; B</title></head><body><p>x<img src='img/p.png'><a href='Folder/c.htm#top'>c</a><br></p></body></html>");
+			a = f.Write("Sources/a.html", "<html><head><title>A &amp; B</title></head><body><p>x<img src='img/p.png'><a href='Folder/c&#46;htm#top'>c</a><br></p></body></html>");
 			f.Write("Sources/img/p.png", "png");
-			f.Write("Sources/Folder/c.htm", "<p>c");
+			f.Write("Sources/Folder/c.htm", "<p>c<img src='p.png'>");
+			f.Write("Sources/Folder/p.png", "other");
 			folder = Path.Combine(f.Root, "Sources/Folder/");
 			css = Path.Combine(f.ProjectFolder, "Content/Resources/Stylesheets/Styles.css");
 			f.Write(ImportFile, "<CatapultImport />");
@@ -98,11 +99,11 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Assert.Equal("../Resources/Stylesheets/Styles.css", html.SelectSingleNode("//link/@href").Value);
 			Assert.Equal("../Resources/p.png", html.SelectSingleNode("//img/@src").Value);
 			Assert.Equal("c.htm#top", html.SelectSingleNode("//a/@href").Value);
-			Assert.True(File.Exists(Path.Combine(f.ProjectFolder, "Content/Resources/p.png")));
+			Assert.Equal("png other", f.Read("Project/Content/Resources/p.png") + " " + f.Read("Project/Content/Resources/p2.png"));
 			Assert.True(File.Exists(Path.Combine(f.ProjectFolder, "Content/Imported/c.htm")));
 
 			var table = Fixture.Find<CustomDataGridView>(editor, "mTable");
-			Assert.Equal(new[] { "a.htm", "c.htm", "p.png" }, table.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).OrderBy(s => s));
+			Assert.Equal(new[] { "a.htm", "c.htm", "p.png", "p2.png" }, table.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).OrderBy(s => s));
 			editor.UpdateCommands();
 			Assert.Equal(new[] { "Reimport", "Reimport file(s)" }, new[] { command.Text, command.ToolTipText });
 
@@ -117,7 +118,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			f.Answers.Enqueue(DialogResult.No);
 			await Import(editor);
 			Assert.False(File.Exists(topic));
-			Assert.Equal(new[] { "c.htm" }, editor.ImportFile.GeneratedFiles.Select(g => g.Url.GetFileNameAndExtension()));
+			Assert.Equal(new[] { "c.htm", "p.png" }, editor.ImportFile.GeneratedFiles.Select(g => g.Url.GetFileNameAndExtension()));
 
 			editor.PropertiesDialog.PropertyBag["attribute_SourceFiles"] = f.Write("Sources/x.html", "\u0001");
 			command.PerformClick();
@@ -150,6 +151,8 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Assert.Equal(new Url(newCss), editor.ImportFile.Stylesheet);
 			editor.OnFileRenamedOutside(new RenamedEventArgs(WatcherChangeTypes.Renamed, f.Root, "Moved/", "Sources/"));
 			Assert.Equal(Path.Combine(f.Root, "Moved/renamed.html"), list.Items[0]);
+			editor.Reopen(editor.CurrentUrl);
+			Assert.False(editor.HasChangesToSave());
 		}
 	}
 }

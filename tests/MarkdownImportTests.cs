@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
@@ -34,6 +35,15 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 				Vm = new MarkdownImportWizardViewModel((CatapultImportMarkdownFile)ImportFile, PropertiesDialog.PropertyBag, true, false, false);
 				typeof(CatapultImportMarkdownFileEditor).GetField("_viewModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(this, Vm);
 			}
+		}
+
+		/// <summary>Scans that end when the test lets them, the first started first.</summary>
+		private class Gated : ImporterViewModel
+		{
+			public Gated(GeneralImportSettingsPageViewModel general) : base(general) { }
+			public readonly SemaphoreSlim[] Gates = { new SemaphoreSlim(0), new SemaphoreSlim(0) };
+			public int Scans;
+			protected override UrlList Scan(UrlList sources) { Gates[Interlocked.Increment(ref Scans) - 1].Wait(); return sources; }
 		}
 
 		public MarkdownImportTests()
@@ -104,6 +114,16 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Assert.NotNull(html.SelectSingleNode("//table"));
 			Assert.Equal("c.htm#x", html.SelectSingleNode("//a/@href").Value);
 			Assert.Equal(new[] { "a.htm", "c.htm" }, file.GeneratedFiles.Select(g => g.Url.GetFileNameAndExtension()));
+
+			var gated = new Gated(Page<GeneralImportSettingsPageViewModel>());
+			Task older = gated.ScanSourceFilesAsync();
+			SpinWait.SpinUntil(() => gated.Scans == 1);
+			Task newer = gated.ScanSourceFilesAsync();
+			gated.Gates[1].Release();
+			await newer;
+			gated.Gates[0].Release();
+			await older;
+			Assert.False(gated.IsScanning);
 		}
 	}
 }

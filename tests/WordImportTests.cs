@@ -118,6 +118,7 @@ namespace TELTATRO.CatapultImportFileEditorKit.Tests
 			Assert.Equal("h2", grid[1, 0].FormattedValue);
 			grid[1, 0].Value = "h3";
 			Assert.Equal("[h3, Map]", e.Bag["paragraph-map_Head"].ToString());
+			new ImportFilePropertiesDialog { PreviewMode = true }.InitDialog();
 		}
 	}
 }

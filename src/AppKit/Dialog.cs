@@ -37,7 +37,14 @@ namespace TELTATRO.AppKit
 
 		public PropertiesDialog ParentDialog { get; set; }
 		public PropertiesDialog RootDialog { get { return ParentDialog ?? this as PropertiesDialog; } }
-		public bool PreviewMode { get; set; }
+		private bool mPreviewMode;
+
+		/// <summary>Shown for a look only, with no editor behind it; a page is in its root dialog's preview mode.</summary>
+		public bool PreviewMode
+		{
+			get { return mPreviewMode || ParentDialog != null && ParentDialog.PreviewMode; }
+			set { mPreviewMode = value; }
+		}
 		public string RegistryKey { get; set; }
 
 		/// <summary>Above zero while controls are set from values, when their changes are not the user's.</summary>

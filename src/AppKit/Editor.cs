@@ -91,6 +91,7 @@ namespace TELTATRO.AppKit
 			Document = document;
 			CurrentUrl = url;
 			OpenTime = url.GetLastWriteTime();
+			OperationManager = new OperationManager();
 			OnOpened();
 		}
 

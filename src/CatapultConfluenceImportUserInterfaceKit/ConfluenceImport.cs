@@ -78,12 +78,17 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 			}
 		}
 
+		/// <summary>Every batch of the results, from start 0 until a batch has no next link.</summary>
 		private Dictionary<string, string> Read(string path, string key, string value)
 		{
 			try
 			{
+				var read = new Dictionary<string, string>();
 				using (var client = new ConfluenceClient((CatapultImportConfluenceFile)ImportFile))
-					return client.Read(path).Element("results").Elements().ToDictionary(e => (string)e.Element(key), e => (string)e.Element(value));
+					for (XElement batch = null; batch == null || batch.Element("_links")?.Element("next") != null; )
+						foreach (XElement e in (batch = client.Read(path + (path.Contains("?") ? "&" : "?") + "start=" + read.Count)).Element("results").Elements())
+							read[(string)e.Element(key)] = (string)e.Element(value);
+				return read;
 			}
 			catch (WebException e)
 			{

@@ -31,6 +31,9 @@ namespace TELTATRO.CatapultHtmlImportUserInterfaceKit
 		public Editor RootEditor { get; set; }
 		public bool SkipPasteCheck { get; set; }
 
+		/// <summary>The resources copied, each by its copy: a second file of the same name gets a number.</summary>
+		private readonly Dictionary<Url, Url> mCopied = new Dictionary<Url, Url>();
+
 		private bool ImportResources
 		{
 			get { return (ImportDocument as CatapultImportHtmlFile)?.ImportResources == true; }
@@ -69,17 +72,20 @@ namespace TELTATRO.CatapultHtmlImportUserInterfaceKit
 			HtmlNode title = html.DocumentNode.SelectSingleNode("//title");
 			foreach (HtmlAttribute link in body.Descendants().SelectMany(n => n.Attributes).Where(a => a.Name == "src" || a.Name == "href").ToList())
 			{
-				string path = HtmlEntity.DeEntitize(link.Value).Split('#', '?')[0];
+				string value = HtmlEntity.DeEntitize(link.Value), path = value.Split('#', '?')[0];
 				if (path.Length == 0 || path.Contains(":") || path.StartsWith("/"))
 					continue;
 				Url linked = source.ToFolder().AddFile(path);
 				if (made.ContainsKey(linked))
-					link.Value = made[linked].MakeRelativeTo(target.ToFolder()) + link.Value.Substring(path.Length);
+					link.Value = made[linked].MakeRelativeTo(target.ToFolder()) + value.Substring(path.Length);
 				else if (CatapultImportHtmlFile.HtmlExtensions.Contains(linked.GetExtension()))
-					link.Value = Path.ChangeExtension(path, "htm") + link.Value.Substring(path.Length);
+					link.Value = Path.ChangeExtension(path, "htm") + value.Substring(path.Length);
 				else if (ImportResources && linked.DoesFileExist())
 				{
 					Url copy = resources.AddFile(linked.GetFileNameAndExtension());
+					for (int n = 2; mCopied.ContainsKey(copy) && !mCopied[copy].Equals(linked); n++)
+						copy = resources.AddFile(linked.GetFileName() + n + Path.GetExtension(path));
+					mCopied[copy] = linked;
 					File.Copy(linked.ToFileSystemPath(), TempPathOf(copy), true);
 					link.Value = copy.MakeRelativeTo(target.ToFolder());
 				}

@@ -153,7 +153,8 @@ namespace TELTATRO.CatapultImportUserInterfaceKit
 			}
 			finally
 			{
-				IsScanning = scan != mScans;
+				if (scan == mScans)
+					IsScanning = false;
 			}
 		}
 

@@ -27,7 +27,7 @@ namespace TELTATRO.CatapultMsWordImportKit
 		/// <summary>The paragraph or character styles that the documents use.</summary>
 		public StringList GetStyles(string kind)
 		{
-			ImportAsync();
+			ImportAsync().Wait();
 			return new StringList(Documents.Descendants(kind == "paragraph" ? "P" : "R").Select(e => (string)e.Attribute("Style")).Where(s => s != null).Distinct());
 		}
 

@@ -45,7 +45,7 @@ namespace TELTATRO.CatapultMsWordImportUserInterfaceKit
 			StringList topicStyles = mFile.NewTopicStyles;
 			ScanSourceFiles();
 			MsWordImporter importer = new MsWordImporter { SourceUrls = XmlFiles };
-			importer.ImportAsync();
+			importer.ImportAsync().Wait();
 			foreach (XElement doc in importer.Documents)
 			{
 				BeginTopic((string)doc.Attribute("Name"));

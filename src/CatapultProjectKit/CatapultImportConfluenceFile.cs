@@ -1,3 +1,7 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
 namespace TELTATRO.CatapultProjectKit
 {
 	/// <summary>
@@ -19,10 +23,16 @@ namespace TELTATRO.CatapultProjectKit
 			set { SetAttributeString("Username", string.IsNullOrEmpty(value) ? null : value); }
 		}
 
+		/// <summary>Kept encrypted for the current user (DPAPI); a password that an older file holds as plain text is read as it stands.</summary>
 		public string Password
 		{
-			get { return LookupAttributeString("Password", ""); }
-			set { SetAttributeString("Password", string.IsNullOrEmpty(value) ? null : value); }
+			get
+			{
+				string password = LookupAttributeString("Password", "");
+				try { return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(password), null, DataProtectionScope.CurrentUser)); }
+				catch (Exception e) when (e is FormatException || e is CryptographicException) { return password; }
+			}
+			set { SetAttributeString("Password", string.IsNullOrEmpty(value) ? null : Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser))); }
 		}
 
 		public bool HasCredential { get { return Username.Length > 0 && Password.Length > 0; } }

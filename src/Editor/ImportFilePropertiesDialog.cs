@@ -83,7 +83,8 @@ namespace TELTATRO.CatapultImportFileEditorKit
 		protected override void OnDialogInit(EventArgs e)
 		{
 			base.OnDialogInit(e);
-			mTempFolder = this.Project.TempFolder.AddFolder("MsWordImport");
+			if (!PreviewMode)
+				mTempFolder = this.Project.TempFolder.AddFolder("MsWordImport");
 		}
 
 		protected override void OnUpdateUI(Control c)

@@ -12,8 +12,8 @@ using System.Threading;
 namespace TELTATRO.Stubs
 {
 	/// <summary>
-	/// Confluence's REST API as JSON: GET rest/api/space lists the spaces, rest/api/content?spaceKey=KEY the pages of one,
-	/// rest/api/content/{id} is a page with its body.view; 401 without the user name and password by HTTP Basic authentication.
+	/// Confluence's REST API as JSON: GET rest/api/space lists the spaces, rest/api/content?spaceKey=KEY the pages of one, each
+	/// in batches (start=N); rest/api/content/{id} is a page with its body.view; 401 without the user name and password by HTTP Basic authentication.
 	/// </summary>
 	public class ConfluenceServer : IDisposable
 	{
@@ -60,14 +60,23 @@ namespace TELTATRO.Stubs
 		{
 			string what = request.Url.AbsolutePath.Substring("/rest/api/".Length);
 			if (what == "space")
-				return Results(mPages.Select(p => p.Space).Distinct().Select(k => "\"key\":" + Quote(k) + ",\"name\":" + Quote(k)));
+				return Results(request, mPages.Select(p => p.Space).Distinct().Select(k => "\"key\":" + Quote(k) + ",\"name\":" + Quote(k)));
 			if (what == "content")
-				return Results(mPages.Where(p => p.Space == request.QueryString["spaceKey"]).Select(p => "\"id\":" + Quote(p.Id) + ",\"title\":" + Quote(p.Title)));
+				return Results(request, mPages.Where(p => p.Space == request.QueryString["spaceKey"]).Select(p => "\"id\":" + Quote(p.Id) + ",\"title\":" + Quote(p.Title)));
 			return mPages.Where(p => what == "content/" + p.Id)
 				.Select(p => "{\"id\":" + Quote(p.Id) + ",\"title\":" + Quote(p.Title) + ",\"body\":{\"view\":{\"value\":" + Quote(p.Body) + "}}}").FirstOrDefault();
 		}
 
-		private static string Results(IEnumerable<string> items) => "{\"results\":[" + string.Join(",", items.Select(i => "{" + i + "}")) + "]}";
+		/// <summary>At most Limit results a batch, from the request's start; a next link while more follow.</summary>
+		public int Limit { get; set; } = 25;
+
+		private string Results(HttpListenerRequest request, IEnumerable<string> items)
+		{
+			int start = int.Parse(request.QueryString["start"] ?? "0");
+			string query = Regex.Replace(request.Url.Query.TrimStart('?'), "(^|&)start=\\d+", "");
+			string next = items.Count() > start + Limit ? ",\"_links\":{\"next\":" + Quote(request.Url.AbsolutePath + "?" + query + (query.Length > 0 ? "&" : "") + "start=" + (start + Limit)) + "}" : "";
+			return "{\"results\":[" + string.Join(",", items.Skip(start).Take(Limit).Select(i => "{" + i + "}")) + "]" + next + "}";
+		}
 
 		private static string Quote(string text) => "\"" + Regex.Replace(text, "[\"\\\\\\x00-\\x1f]", c => "\\u" + ((int)c.Value[0]).ToString("x4")) + "\"";
 

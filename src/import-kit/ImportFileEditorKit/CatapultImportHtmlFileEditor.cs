@@ -192,7 +192,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
         protected override void ReportNoImportFiles()
         {
             var imp = ImportFile as CatapultImportHtmlFile;
-            if (imp.Files.Count == 0 && (imp.Folders == null || imp.Folders.Count > 0))
+            if (imp.Files.Count > 0 && (imp.Folders == null || imp.Folders.Count > 0))
             {
 				UA.ReportException(S.Get(46, "There are no files to import. Check to see if the folders are empty or if the files have been moved."));
             }
