@@ -84,10 +84,12 @@ namespace TELTATRO.CatapultConfluenceImportUserInterfaceKit
 			try
 			{
 				var read = new Dictionary<string, string>();
+				XElement batch;
 				using (var client = new ConfluenceClient((CatapultImportConfluenceFile)ImportFile))
-					for (XElement batch = null; batch == null || batch.Element("_links")?.Element("next") != null; )
+					do
 						foreach (XElement e in (batch = client.Read(path + (path.Contains("?") ? "&" : "?") + "start=" + read.Count)).Element("results").Elements())
 							read[(string)e.Element(key)] = (string)e.Element(value);
+					while (batch.Element("_links")?.Element("next") != null);
 				return read;
 			}
 			catch (WebException e)
