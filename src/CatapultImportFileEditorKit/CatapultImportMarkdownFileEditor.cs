@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TELTATRO.AppKit;
 using TELTATRO.CatapultImportUserInterfaceKit;
-using TELTATRO.CatapultImportWpfKit;
 using TELTATRO.CatapultMarkdownImportUserInterfaceKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CommonInterfacesKit;
@@ -146,9 +145,9 @@ namespace TELTATRO.CatapultImportFileEditorKit
 			this.StartupPage = "General";
 			this._viewModel = new MarkdownImportWizardViewModel(this._importFile, this.PropertiesDialog.PropertyBag, registerSettingsManager: true, bindSettingsStorage: false, markAsDirectProjectImport: false);
 
-			GeneralImportSettingsPageViewModel generalSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault((PageViewModel<WizardViewModel> x) => x.Name == "General") as GeneralImportSettingsPageViewModel;
-			StylesImportSettingsPageViewModel stylesSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault((PageViewModel<WizardViewModel> x) => x.Name == "Styles") as StylesImportSettingsPageViewModel;
-			AdvancedImportSettingsPageViewModel advSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault((PageViewModel<WizardViewModel> x) => x.Name == "AdvancedOptions") as AdvancedImportSettingsPageViewModel;
+			GeneralImportSettingsPageViewModel generalSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault(x => x.Name == "General") as GeneralImportSettingsPageViewModel;
+			StylesImportSettingsPageViewModel stylesSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault(x => x.Name == "Styles") as StylesImportSettingsPageViewModel;
+			AdvancedImportSettingsPageViewModel advSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault(x => x.Name == "AdvancedOptions") as AdvancedImportSettingsPageViewModel;
 			this.PropertiesDialog.AddPage(new Dialog
 			{
 				Text = generalSettingsPageViewModel.Title,

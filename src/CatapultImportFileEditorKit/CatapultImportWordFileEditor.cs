@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using TELTATRO.AppKit;
 using TELTATRO.CatapultImportUserInterfaceKit;
-using TELTATRO.CatapultImportWpfKit;
 using TELTATRO.CatapultMsWordImportUserInterfaceKit;
 using TELTATRO.CatapultProjectKit;
 using TELTATRO.CommonInterfacesKit;
@@ -162,9 +161,9 @@ namespace TELTATRO.CatapultImportFileEditorKit
 
 			this._viewModel = new WordImportWizardViewModel(this.mImportFile, this.PropertiesDialog.PropertyBag, registerSettingsManager: true, bindSettingsStorage: false, markAsDirectProjectImport: false);
 
-			GeneralImportSettingsPageViewModel generalSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault((PageViewModel<WizardViewModel> x) => x.Name == "General") as GeneralImportSettingsPageViewModel;
-			StylesImportSettingsPageViewModel stylesSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault((PageViewModel<WizardViewModel> x) => x.Name == "Styles") as StylesImportSettingsPageViewModel;
-			AdvancedImportSettingsPageViewModel advSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault((PageViewModel<WizardViewModel> x) => x.Name == "AdvancedOptions") as AdvancedImportSettingsPageViewModel;
+			GeneralImportSettingsPageViewModel generalSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault(x => x.Name == "General") as GeneralImportSettingsPageViewModel;
+			StylesImportSettingsPageViewModel stylesSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault(x => x.Name == "Styles") as StylesImportSettingsPageViewModel;
+			AdvancedImportSettingsPageViewModel advSettingsPageViewModel = this._viewModel.Pages.FirstOrDefault(x => x.Name == "AdvancedOptions") as AdvancedImportSettingsPageViewModel;
 			
 			this.PropertiesDialog.AddPage(new Dialog 
 			{ 
