@@ -34,7 +34,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 
         public CatapultImportDitaFileEditor(CatapultProject proj) : base(proj)
         {
-            SmallTypeImage = LoadSmallImageForExtension("flimpdita");
+            SmallTypeImage = LoadSmallImageForExtension(CatapultImportDitaFile.Extension);
             this.HelpSystemCSHID = "DITA_Import_Editor";
         }
 
