@@ -109,7 +109,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 				   new Dialog { Text = advancedPageVM.Title, Element = new AdvancedImportSettingsPage(advancedPageVM) },
 				   "AdvancedOptions");
 			// Generated Files
-			pd.AddPage((Dialog)new GeneratedFilesDialogPage { Editor = this }, "GeneratedFiles");
+			pd.AddPage(new GeneratedFilesDialogPage { Editor = this }, "GeneratedFiles");
 		}
 
         private GeneralImportSettingsPage GeneralPage { get; set; }

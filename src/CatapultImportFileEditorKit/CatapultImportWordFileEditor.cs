@@ -181,8 +181,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 				Element = new AdvancedImportSettingsPage { DataContext = advSettingsPageViewModel } 
 			}, "AdvancedOptions");
 			this.PropertiesDialog.AddPage(new GeneratedFilesDialogPage { Editor = this }, "GeneratedFiles");
-			ImportWordFilePropertiesDialog wordFilePropertiesDialog = (ImportWordFilePropertiesDialog)this.PropertiesDialog;
-			wordFilePropertiesDialog.ImportDocument = this.mImportFile;
+			((ImportWordFilePropertiesDialog)this.PropertiesDialog).ImportDocument = this.mImportFile;
 			this.FooterControl = ComponentLoader.TryLoadImportFileEditorStatusBar();
 			this.FooterControl.DataContext = this._viewModel;
 		}

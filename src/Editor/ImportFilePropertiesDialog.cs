@@ -51,9 +51,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 		{
 			get
 			{
-				Editor editor = CommandRouter.FindEditor(Caller);
-				CatapultImportFileEditor importeditor = editor as CatapultImportFileEditor;
-				return importeditor;
+				return CommandRouter.FindEditor(Caller) as CatapultImportFileEditor;
 			}
 		}
 

@@ -47,11 +47,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 	    {
 	        get
 	        {
-	            CatapultImportDitaFileEditor ptrEditor = CommandRouter.FindEditor(base.Caller) as CatapultImportDitaFileEditor;
-	            if (ptrEditor != null)
-	                return ptrEditor;
-
-	            return null;
+	            return CommandRouter.FindEditor(Caller) as CatapultImportDitaFileEditor;
 	        }
 	    }
 

@@ -47,11 +47,7 @@ namespace TELTATRO.CatapultImportFileEditorKit
 		{
 			get
 			{
-				CatapultImportFileEditor ptrEditor = CommandRouter.FindEditor(Caller) as CatapultImportFileEditor;
-				if (ptrEditor != null)
-					return ptrEditor;
-
-				return null;
+				return CommandRouter.FindEditor(Caller) as CatapultImportFileEditor;
 			}
 		}
 
